@@ -1,0 +1,18 @@
+public enum AnimationSituation
+{
+	DEFAULT,
+	RANDOMMOVE,
+	MOVE_DR,
+	MOVE_DL,
+	MOVE_UR,
+	MOVE_UL,
+	HUNGRY,
+	EAT,
+	STAY,
+	READY,
+	CLICK,
+	HARVEST,
+	SPEEDUP,
+	DESTROY,
+	NONE
+}

@@ -1,0 +1,7 @@
+public enum AnimationType
+{
+	FRAME,
+	PERCENT,
+	SITUATION,
+	NONE
+}

@@ -1,0 +1,9 @@
+public enum CarState
+{
+	idle,
+	wait,
+	collect,
+	empty,
+	box,
+	safe
+}

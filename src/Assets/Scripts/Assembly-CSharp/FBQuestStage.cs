@@ -1,0 +1,7 @@
+public enum FBQuestStage
+{
+	NONE,
+	LOGIN,
+	LIKE,
+	INVITE
+}

@@ -1,0 +1,6 @@
+public enum GridColors
+{
+	green,
+	red,
+	yellow
+}

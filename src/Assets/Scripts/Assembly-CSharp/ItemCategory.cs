@@ -1,0 +1,7 @@
+public enum ItemCategory
+{
+	SEED,
+	PRODUCT,
+	TOOL,
+	HIDDEN
+}

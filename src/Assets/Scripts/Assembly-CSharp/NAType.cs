@@ -1,0 +1,12 @@
+public enum NAType
+{
+	craft,
+	trade,
+	build,
+	nest,
+	cut,
+	grade,
+	food,
+	fullgrade,
+	lastseed
+}

@@ -1,0 +1,7 @@
+public enum OrArrow
+{
+	left,
+	right,
+	up,
+	bottom
+}

@@ -1,0 +1,8 @@
+public enum PlaceType
+{
+	shop,
+	beach,
+	lamp,
+	decor,
+	unique
+}

@@ -1,0 +1,8 @@
+public enum PlatformTypes : byte
+{
+	ANDROID,
+	AMAZON = 2,
+	IOS,
+	WEB,
+	EDITOR
+}

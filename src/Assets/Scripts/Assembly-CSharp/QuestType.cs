@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public enum QuestType
+{
+	Entity,
+	FarmState,
+	TownState,
+	GetItem,
+	SpendItem,
+	Special
+}

@@ -1,0 +1,8 @@
+public enum StateType : int
+{
+	IDLE,
+	BUSY,
+	READY,
+	BROKEN,
+	NONE
+}

@@ -1,0 +1,9 @@
+public enum WaitFor
+{
+	self,
+	point,
+	hits,
+	buy,
+	levelup,
+	cinematic
+}

@@ -1,0 +1,8 @@
+public enum bankPromoIcons
+{
+	NONE,
+	NEW,
+	HOT,
+	HIT,
+	BEST
+}

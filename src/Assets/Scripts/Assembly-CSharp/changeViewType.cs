@@ -1,0 +1,9 @@
+public enum changeViewType
+{
+	NONE,
+	RANDOM,
+	SERIESLY,
+	TODEFAULT,
+	MOVING,
+	MOVINGBACK
+}

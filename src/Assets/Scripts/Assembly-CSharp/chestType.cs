@@ -1,0 +1,7 @@
+public enum chestType
+{
+	IRON,
+	BRONZE,
+	SILVER,
+	GOLD
+}

@@ -1,0 +1,7 @@
+public enum direction
+{
+	upLeft,
+	upRight,
+	downLeft,
+	downRight
+}

@@ -1,0 +1,9 @@
+public enum disableType
+{
+	ENABLED,
+	MAXCOUNT,
+	NEEDENTITY,
+	NEEDLEVEL,
+	NEEDMAGIC,
+	QUEST
+}

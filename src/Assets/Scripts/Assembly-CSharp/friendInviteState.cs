@@ -1,0 +1,6 @@
+public enum friendInviteState
+{
+	NONE,
+	SENT,
+	INVITED
+}

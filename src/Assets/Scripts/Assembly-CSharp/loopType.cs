@@ -1,0 +1,7 @@
+public enum loopType
+{
+	NONE,
+	PERMANENT,
+	DELAYED,
+	TILLHIT
+}

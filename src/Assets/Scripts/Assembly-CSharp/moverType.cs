@@ -1,0 +1,6 @@
+public enum moverType
+{
+	mob,
+	delivery,
+	wagon
+}

@@ -1,0 +1,6 @@
+public enum offerType
+{
+	Off50,
+	RewardX2,
+	Two4One
+}

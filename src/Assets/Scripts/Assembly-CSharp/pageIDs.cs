@@ -1,0 +1,8 @@
+public enum pageIDs
+{
+	PLANT,
+	PET,
+	CRAFT,
+	SHOP,
+	DECOR
+}

@@ -1,0 +1,6 @@
+public enum petStates
+{
+	hungry,
+	fed,
+	ready
+}

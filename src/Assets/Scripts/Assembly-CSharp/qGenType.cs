@@ -1,0 +1,11 @@
+public enum qGenType
+{
+	story,
+	goNuts,
+	plantTree,
+	plantSeeds,
+	craftFast,
+	craftLong,
+	massSell,
+	shopSell
+}
