@@ -90,6 +90,14 @@ public class Game : MonoBehaviour
         Profile.instance.SaveNow(true, true);
     }
 
+    private void OnApplicationPause (bool paused)
+    {
+        if (paused && Profile.loaded)
+        {
+            Profile.instance.SaveNow(true, false);
+        }
+    }
+
     public void killLoader ()
     {
         base.StartCoroutine(this.killLoaderRout());

@@ -106,7 +106,7 @@ public class Harbor : MonoBehaviour {
 				if (phase == 5) {
 					rewardExp.goFly(0);
 					rewardCoin.goFly(0);
-					if (Traning.isActive && Traning.currentState < TranStates.VERTICAL_1) {
+					if (Traning.isActive && Traning.currentState < TranStates.HARBOR_3) {
 						MovementHandler.followID = -256;
 						Traning.call(true, string.Empty);
 					}

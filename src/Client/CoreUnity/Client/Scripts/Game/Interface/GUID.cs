@@ -877,7 +877,7 @@ public class GUID {
 			elem.SetMember("blDone", quest.request[i].count <= quest.request[i].progress);
 			elem.SetMember("intLink", i.ToString());
 			string reason = "qt_" + quest.request[i].type.ToString();
-			if(quest.request[i].type == QuestType.EntityState){
+			if(quest.request[i].type == QuestType.Entity){
 				if(quest.request[i].name.StartsWith("tr_")){
 					reason += "_plant";
 				}else if(quest.request[i].name.StartsWith("gb_") || quest.request[i].name.StartsWith("an_")){
@@ -903,7 +903,7 @@ public class GUID {
 			}
 			elem.SetMember("txtText", Language.GetValue(reason));
 			if(quest.request[i].count > quest.request[i].progress){
-				if(quest.request[i].type == QuestType.EntityState && !quest.request[i].name.StartsWith("gb_") && !quest.request[i].name.StartsWith("tr_")){
+				if(quest.request[i].type == QuestType.Entity && !quest.request[i].name.StartsWith("gb_") && !quest.request[i].name.StartsWith("tr_")){
 					elem.SetMember("txtPrice", ((quest.request[i].count - quest.request[i].progress)*5).ToString());
 				}else{
 					elem.SetMember("txtPrice", (quest.request[i].count - quest.request[i].progress).ToString());
@@ -1647,7 +1647,7 @@ public class GUID {
 			return;
 		}
 		Value specMenu;
-		if(offer.type == offerType.Main){
+		if(offer.type == offerType.Off50){
 			specMenu = specialMenu1;
 		}else if(offer.type == offerType.RewardX2){
 			specMenu = specialMenu2;
@@ -1683,7 +1683,7 @@ public class GUID {
 				pack.GetMember("imgIcon2").SetMember("numIcon", 2);
 			}
 			pack.GetMember("txtPrice").SetMember("text", good.price.ToString() + "$");
-			if(offer.type == offerType.Main){
+			if(offer.type == offerType.Off50){
 				pack.GetMember("txtPrice2").SetMember("text", (good.price * 2f + 0.01f).ToString() + "$");
 			}
 			Value drop = pack.GetMember("dataProvider");

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Onliner
+{
+	public static bool isOnline
+	{
+		get { return Application.internetReachability != NetworkReachability.NotReachable; }
+	}
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Scaleform;
+
+// everything the player has on the map, built from the save
+public class PlayerEntities
+{
+	public static PlayerEntities instance = new PlayerEntities();
+	public static Value mapRoot, cityRoot, hotelBlock, mapView;
+	public static Value[] premade;
+	public static Dictionary<int, Value> wildBlocks = new Dictionary<int, Value>();
+	public static bool loadInProgress = false;
+	public static bool needResave = false;
+	public static List<string> notProduced = new List<string>();
+	private static int lastID = 10;
+	private static bool stepping = false;
+
+	public List<Entity> farmEntities = new List<Entity>();
+	public List<EntityBase> buildings = new List<EntityBase>();
+	public List<TownShop> tradeEntities = new List<TownShop>();
+	public List<EntityBase> wildEntities = new List<EntityBase>();
+
+	public static int assignID
+	{
+		get { return ++lastID; }
+	}
+
+	public static void Unserialize()
+	{
+		loadInProgress = true;
+		instance = new PlayerEntities();
+		lastID = 10;
+		mapRoot = MainMC.theMovie;
+		mapView = mapRoot.GetMember("mapView");
+		cityRoot = mapRoot.Invoke("CreateContainer", "city");
+		hotelBlock = mapRoot.Invoke("CreateContainer", "hotel");
+		wildBlocks[-1] = mapRoot.Invoke("CreateContainer", "fog");
+		string[] names = Enum.GetNames(typeof(premadeObject));
+		premade = new Value[names.Length];
+		for (int i = 0; i < names.Length; i++)
+			premade[i] = mapRoot.Invoke("CreateEntity", names[i], 0);
+		Harbor.instance.ship.Visuals = premade[(int)premadeObject.Ship];
+
+		Landmark.load(Profile.instance.part("land"));
+		Landmark.build();
+		foreach (JSONObject data in Profile.instance.part("entities").list)
+			load(data);
+
+		Mobs.instance.walkers = Mobs.instance.walkersDefault;
+		foreach (EntityBase ent in instance.buildings)
+			if (ent is Decor && ((Decor)ent).ready)
+				Mobs.instance.walkers += ((Decor)ent).tourBonus;
+		recountProduced();
+		if (!stepping)
+			Clocks.stepUpdate += step;
+		stepping = true;
+		loadInProgress = false;
+	}
+
+	private static EntityBase load(JSONObject data)
+	{
+		EntityBase prefab = Entities.GetEntityPrefab(data.GetField("asset").str);
+		if (prefab == null)
+		{
+			Debug.LogError("No prefab for " + data.GetField("asset").str);
+			return null;
+		}
+		int newID = assignID;
+		if (prefab is Petholder)
+		{
+			Petholder nest = ((Petholder)prefab).GetClone();
+			instance.buildings.Add(nest);
+			nest.init(newID, data);
+			return nest;
+		}
+		if (prefab is TownShop)
+		{
+			TownShop shop = ((TownShop)prefab).GetClone();
+			instance.tradeEntities.Add(shop);
+			shop.init(newID, data);
+			return shop;
+		}
+		if (prefab is Decor)
+		{
+			Decor dec = ((Decor)prefab).GetClone();
+			instance.buildings.Add(dec);
+			dec.init(newID, data);
+			return dec;
+		}
+		Entity ent = ((Entity)prefab).GetClone();
+		if (ent is Plant && data.HasField("drops"))
+			((Plant)ent).maxDrops = int.Parse(data.GetField("drops").str);
+		if (ent.WhoAmI == EntityTypes.PLANT && ent.name == "tr_trash")
+			instance.wildEntities.Add(ent);
+		else
+			instance.farmEntities.Add(ent);
+		ent.init(newID, data);
+		if (instance.wildEntities.Contains(ent))
+			cityRoot.Invoke("addIsoChild", ent.Visuals);
+		return ent;
+	}
+
+	public static JSONObject serialize()
+	{
+		JSONObject res = new JSONObject(JSONObject.Type.ARRAY);
+		foreach (Entity ent in instance.farmEntities)
+			if (ent.WhoAmI != EntityTypes.ANIMAL)
+				res.Add(ent.serialize());
+		foreach (EntityBase ent in instance.buildings)
+			res.Add(ent is Petholder ? ((Petholder)ent).serialize() : ((Decor)ent).serialize());
+		foreach (TownShop shop in instance.tradeEntities)
+			res.Add(shop.serialize());
+		foreach (EntityBase ent in instance.wildEntities)
+			if (ent is Plant && ((Plant)ent).terrID != -1)
+				res.Add(((Plant)ent).serialize());
+		return res;
+	}
+
+	private static IEnumerable<EntityBase> all()
+	{
+		foreach (Entity ent in instance.farmEntities)
+			yield return ent;
+		foreach (EntityBase ent in instance.buildings)
+			yield return ent;
+		foreach (TownShop ent in instance.tradeEntities)
+			yield return ent;
+		foreach (EntityBase ent in instance.wildEntities)
+			yield return ent;
+	}
+
+	private static void step()
+	{
+		foreach (EntityBase ent in new List<EntityBase>(all()))
+			ent.Update();
+	}
+
+	public static EntityBase GetByID(int ID, EntityTypes type = EntityTypes.NONE)
+	{
+		if (CarPark.carIDs.ContainsKey(ID))
+		{
+			Car car = CarPark.carIDs[ID];
+			return type == EntityTypes.SHOP && car.asShop != null ? (EntityBase)car.asShop : car;
+		}
+		foreach (EntityBase ent in all())
+			if (ent.ID == ID)
+				return ent;
+		return Mobs.getMob(ID);
+	}
+
+	public static void TapHandler(int ID)
+	{
+		EntityBase ent = GetByID(ID);
+		if (ent != null)
+			ent.OnClick();
+	}
+
+	public static TownShop getByActualSlot(Vector2 slot)
+	{
+		foreach (TownShop shop in instance.tradeEntities)
+			if (!shop.isCar && shop.mySlot == slot)
+				return shop;
+		return null;
+	}
+
+	public static Dictionary<string, int> getEntityCount()
+	{
+		Dictionary<string, int> res = new Dictionary<string, int>();
+		foreach (EntityBase ent in all())
+			res[ent.name] = (res.ContainsKey(ent.name) ? res[ent.name] : 0) + 1;
+		return res;
+	}
+
+	public static int getSingleCount(string name)
+	{
+		int res = 0;
+		foreach (EntityBase ent in all())
+			if (ent.name == name)
+				res++;
+		return res;
+	}
+
+	public static Value getSingleClip(string name, int notID)
+	{
+		foreach (EntityBase ent in all())
+			if (ent.name == name && ent.ID != notID)
+				return ent.Visuals;
+		return null;
+	}
+
+	// the goods that the owned farm needs and does not make
+	public static void recountProduced()
+	{
+		List<string> made = Entities.tradeFilter();
+		notProduced.Clear();
+		foreach (Entity ent in instance.farmEntities)
+			foreach (EntityState state in ent.states)
+				foreach (ItemStack need in state.requiredItems)
+					if (!made.Contains(need.typeName) && !notProduced.Contains(need.typeName))
+						notProduced.Add(need.typeName);
+	}
+
+	public static void remove(EntityBase ent)
+	{
+		mapRoot.Invoke("DestroyEntity", ent.Visuals);
+		instance.farmEntities.Remove(ent as Entity);
+		instance.wildEntities.Remove(ent);
+		needResave = true;
+	}
+
+	// a drag on the map lets go of what it held
+	public static void unGrab()
+	{
+		mapRoot.Invoke("stopDrag");
+	}
+
+	// a building from the shop, dropped on the map: paid for, placed and saved
+	public static void tryEntityBuy(string name, Value clip)
+	{
+		throw new NotImplementedException("the build shop's purchase (issue 5)");
+	}
+}
