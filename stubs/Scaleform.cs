@@ -173,8 +173,16 @@ namespace Scaleform
 			Value answer = NewObject(movie);
 			if (name == "open" || name == "close") SetMember("isOpen", name == "open");
 			if (name == "closeAllWindows")
-				foreach (Value w in members.Values)
-					if (w.members.ContainsKey("isOpen")) w.SetMember("isOpen", false);
+			{
+				List<string> closed = new List<string>();
+				foreach (string k in keys)
+					if (members[k].members.ContainsKey("isOpen") && members[k].members["isOpen"].GetBool())
+					{
+						members[k].SetMember("isOpen", false);
+						closed.Add(k);
+					}
+				if (closed.Count > 0) Console.WriteLine("ui: closeAllWindows: " + string.Join(", ", closed));
+			}
 			if (name == "checkAllWindows")
 			{
 				bool open = false;
@@ -205,7 +213,7 @@ namespace Scaleform
 		internal int createdFrame;
 		internal bool registered;
 		public bool isUI, isMap;
-		static readonly string[] mapPrints = { "CreateEntity", "DestroyEntity", "bubble", "MoveViewPort", "SetZoom" };
+		static readonly string[] mapPrints = { "CreateEntity", "DestroyEntity", "bubble", "flyItem", "MoveViewPort", "SetZoom" };
 
 		public Movie(SFManager sfmgr, SFMovieCreationParams cp)
 		{

@@ -250,8 +250,10 @@ namespace UnityEngine
 			Time.deltaTime = dt;
 			Time.time += dt;
 			Time.frameCount++;
+			bool fixedRan = false;
 			while (fixedTime + fixedStep <= Time.time)
 			{
+				fixedRan = true;
 				fixedTime += fixedStep;
 				foreach (MonoBehaviour c in behaviours.ToArray())
 					if (c.gameObject.activeSelf) Call(c, "FixedUpdate");
@@ -261,7 +263,8 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray())
 				if (c.waitUntil <= Time.time) Advance(c);
 			coroutines.RemoveAll(c => c.routine == null);
-			Input.keysDown.Clear();
+			if (fixedRan)
+				Input.keysDown.Clear();
 			Input.mouseUp = false;
 		}
 

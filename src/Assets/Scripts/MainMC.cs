@@ -90,13 +90,82 @@ public class MainMC : Movie
 			((Entity)target).action(activeItem);
 	}
 
+	private string placing = string.Empty;
+
+	// where the dragged building may stand: an animal in a nest of its kind with room, a shop in a free slot
 	public void getNests(string entName, double length, double width)
 	{
-		throw new NotImplementedException("the build shop's placing (issue 5)");
+		placing = entName;
+		Petholder nest = freeNest(entName, false);
+		if (nest != null)
+			nest.Visuals.Invoke("highlight", true);
 	}
 
-	public void TryPlace(double x, double y)
+	public static Petholder freeNest(string petName, bool expandable)
 	{
-		throw new NotImplementedException("the build shop's placing (issue 5)");
+		foreach (EntityBase ent in PlayerEntities.instance.buildings)
+		{
+			Petholder nest = ent as Petholder;
+			if (nest != null && nest.myPetName == petName &&
+				nest.petsInside.Count < (expandable ? nest.StackSlotMax : nest.stackSlotAvail))
+				return nest;
+		}
+		return null;
+	}
+
+	public static Vector2 freeSlot()
+	{
+		foreach (Vector2 slot in Landmark.allBricks.Keys)
+			if (PlayerEntities.getByActualSlot(slot) == null)
+				return slot;
+		return new Vector2(-1, 0);
+	}
+
+	// marks the spot under the dragged building free or taken
+	public bool TryPlace(double x, double y)
+	{
+		bool free;
+		if (placing.StartsWith("an_"))
+			free = true;
+		else if (placing.StartsWith("sh_"))
+			free = freeSlot().x >= 0;
+		else
+		{
+			free = true;
+			foreach (Entity ent in PlayerEntities.instance.farmEntities)
+				if (ent.WhoAmI != EntityTypes.ANIMAL && Vector2.Distance(ent.pos, new Vector2((float)x, (float)y)) < 2 * Entities.cSize)
+					free = false;
+			foreach (EntityBase ent in PlayerEntities.instance.buildings)
+				if (Vector2.Distance(ent.pos, new Vector2((float)x, (float)y)) < 2 * Entities.cSize)
+					free = false;
+		}
+		if (Shop.goodGrab != null)
+			Shop.goodGrab.SetMember("gridColor", (int)(free ? GridColors.green : GridColors.red));
+		return free;
+	}
+
+	// the map's drop of a building dragged from the shop, at a spot of the map
+	public void DragDrop(int x, int y)
+	{
+		if (Shop.goodGrab == null)
+			return;
+		Value clip = Shop.goodGrab;
+		Shop.goodGrab = null;
+		clip.SetMember("x", x);
+		clip.SetMember("y", y);
+		GUID.lastNA = NAType.craft;
+		PlayerEntities.tryEntityBuy(placing, clip);
+	}
+
+	// a tap on the port
+	public void PortTap()
+	{
+		GUID.toPort();
+	}
+
+	// a tap on a sale sign: the town's or the farm's
+	public void SaleTap(bool town)
+	{
+		GUID.toTerr(town);
 	}
 }

@@ -80,7 +80,7 @@ public class Plant : Entity
 		return true;
 	}
 
-	private string firstBusy
+	public string firstBusy
 	{
 		get
 		{

@@ -217,6 +217,89 @@ public class PlayerEntities
 	// a building from the shop, dropped on the map: paid for, placed and saved
 	public static void tryEntityBuy(string name, Value clip)
 	{
-		throw new NotImplementedException("the build shop's purchase (issue 5)");
+		EntityBase prefab = Entities.GetEntityPrefab(name);
+		Dictionary<string, ShopType> types = ShopTable.getTypes(getEntityCount());
+		Vector2 at = new Vector2((float)clip.GetMember("x").GetNumber(), (float)clip.GetMember("y").GetNumber());
+		if (GUID.lastNA == NAType.build && GUID.NAstate == name)
+			at = GUID.NAplace;
+		Petholder nest = prefab.WhoAmI == EntityTypes.ANIMAL ? MainMC.freeNest(name, false) : null;
+		if (prefab == null || !types.ContainsKey(name) || types[name].disabled != disableType.ENABLED
+			|| !MainMC.instance.TryPlace(at.x, at.y))
+		{
+			mapRoot.Invoke("DestroyEntity", clip);
+			return;
+		}
+		if (prefab.WhoAmI == EntityTypes.ANIMAL && nest == null)
+		{
+			mapRoot.Invoke("DestroyEntity", clip);
+			nest = MainMC.freeNest(name, true);
+			if (nest != null)
+				GUID.toNAWindow(nest, prefab.iconID);
+			return;
+		}
+		int price = ShopTable.getPrice(name);
+		bool paid = price >= 0 ? PlayerItems.RemoveItem("coin", price, clip, "silent") : PlayerItems.RemoveItem("ruby", -price, clip, "Entity purchase");
+		if (!paid)
+		{
+			mapRoot.Invoke("DestroyEntity", clip);
+			if (price >= 0)
+				GUID.toNAWindow(prefab, (int)at.x, (int)at.y);
+			else
+				GUID.toBank(false);
+			return;
+		}
+		clip.SetMember("x", (int)at.x);
+		clip.SetMember("y", (int)at.y);
+		clip.Invoke("moveTo", (int)at.x, (int)at.y, 0);
+		EntityBase res;
+		if (prefab is Petholder)
+		{
+			Petholder newNest = ((Petholder)prefab).GetClone();
+			instance.buildings.Add(newNest);
+			newNest.init(assignID, clip);
+			res = newNest;
+		}
+		else if (prefab is TownShop)
+		{
+			TownShop shop = ((TownShop)prefab).GetClone();
+			shop.mySlot = MainMC.freeSlot();
+			instance.tradeEntities.Add(shop);
+			shop.init(assignID, clip);
+			res = shop;
+		}
+		else if (prefab is Decor)
+		{
+			Decor dec = ((Decor)prefab).GetClone();
+			dec.pos = at;
+			instance.buildings.Add(dec);
+			dec.init(assignID, clip);
+			if (dec.tourBonus > 0)
+				dec.bringTourists();
+			res = dec;
+		}
+		else
+		{
+			Entity ent = ((Entity)prefab).GetClone();
+			ent.ID = assignID;
+			ent.pos = at;
+			ent.Visuals = clip;
+			clip.SetMember("objectID", ent.ID);
+			instance.farmEntities.Add(ent);
+			if (nest != null)
+				nest.addPet(ent);
+			ent.init(ent.ID, string.Empty);
+			if (ent is Plant)
+				ent.setJob(((Plant)ent).firstBusy);
+			res = ent;
+		}
+		res.needResave = true;
+		needResave = true;
+		SoundControl.PlaySound("build", true);
+		Fireworks.instance.onEntity(at);
+		StoryList.onEntity(name);
+		recountProduced();
+		Shop.resetShop(null);
+		Traning.call(false, name);
+		Profile.instance.SaveNow(false, false);
 	}
 }

@@ -139,9 +139,11 @@ public class PlayerItems
 			return;
 		money.GetMember("txtCoin").SetMember("text", (itemCount("coin") - coinHid).ToString());
 		money.GetMember("txtRuby").SetMember("text", (itemCount("ruby") - rubyHid).ToString());
+		money.Invoke("update");
 		if (name == "coin" || name == "ruby" || name == "exp")
 			return;
 		filterStorage(null);
+		visuals.Invoke("update");
 	}
 
 	public static void filterStorage(List<string> filter)

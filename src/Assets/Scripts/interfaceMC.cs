@@ -193,6 +193,7 @@ public class InterfaceMC : Movie
             {
                 PlayerItems.RemoveItem("coin", (int)Landmark.instance.townLevels[Landmark.townOwned].y, null, "Town block");
                 Landmark.townOwned++;
+                Landmark.openSlots();
                 if (Landmark.townOwned == 1)
                     Fireworks.instance.onGetTerrain(Landmark.instance.blockRoots[Landmark.townOwned]);
                 else
