@@ -69,7 +69,12 @@ namespace Scaleform
 
 		public Value GetMember(string name)
 		{
-			if (!members.ContainsKey(name)) SetMember(name, NewObject(movie));
+			if (!members.ContainsKey(name))
+			{
+				SetMember(name, NewObject(movie));
+				// a window of the UI movie starts closed
+				if (movie != null && movie.isUI && this == movie.root) members[name].SetMember("isOpen", false);
+			}
 			return members[name];
 		}
 

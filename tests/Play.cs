@@ -33,6 +33,17 @@ public static class Play
 			Engine.Frame(Program.frame);
 	}
 
+	// runs the loop until the game's clock (the phone's, in whole seconds) has stepped
+	public static void Tick()
+	{
+		long now = Clocks.time;
+		for (int i = 0; i < 200 && Clocks.time == now; i++)
+		{
+			Engine.Frame(Program.frame);
+			System.Threading.Thread.Sleep(10);
+		}
+	}
+
 	public static void Send(string line)
 	{
 		Program.Do(line, 0);
