@@ -13,6 +13,7 @@ public static class Play
 	{
 		dir = dir ?? Path.Combine(Path.GetTempPath(), "resort-" + Guid.NewGuid().ToString("N"));
 		Scene.Build(dir);
+		UnityEngine.Random.InitState(7);
 		for (int i = 0; i < 600 && !Program.Ready; i++)
 			Engine.Frame(Program.frame);
 		Assert.True(Program.Ready);
