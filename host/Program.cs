@@ -87,6 +87,7 @@ public static class Program
 				}
 				catch (Exception e)
 				{
+					Engine.errors.Add(e);
 					Console.WriteLine("host: " + w[0] + " failed: " + e.Message);
 				}
 				break;

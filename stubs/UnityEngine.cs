@@ -196,6 +196,7 @@ namespace UnityEngine
 		{
 			behaviours.Clear();
 			coroutines.Clear();
+			errors.Clear();
 			Time.time = 0;
 			Time.frameCount = 0;
 			fixedTime = 0;
@@ -222,7 +223,7 @@ namespace UnityEngine
 			MethodInfo m = Find(c.GetType(), name);
 			if (m == null) return null;
 			try { return m.Invoke(c, null); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+			catch (TargetInvocationException e) { Failed(e.InnerException); return null; }
 		}
 
 		public static void Send(string name, object arg)
@@ -268,9 +269,21 @@ namespace UnityEngine
 			Input.mouseUp = false;
 		}
 
+		public static List<Exception> errors = new List<Exception>();
+
+		// as Unity does, an exception in a script is logged and the game goes on
+		static void Failed(Exception e)
+		{
+			errors.Add(e);
+			Debug.LogError(e.GetType().Name + ": " + e.Message);
+		}
+
 		internal static void Advance(Coroutine c)
 		{
-			if (!c.routine.MoveNext())
+			bool more;
+			try { more = c.routine.MoveNext(); }
+			catch (Exception e) { Failed(e); more = false; }
+			if (!more)
 			{
 				c.routine = null;
 				return;

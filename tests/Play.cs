@@ -32,6 +32,7 @@ public static class Play
 	{
 		for (float t = 0; t < seconds; t += Program.frame)
 			Engine.Frame(Program.frame);
+		Assert.Empty(Engine.errors);
 	}
 
 	// runs the loop until the game's clock (the phone's, in whole seconds) has stepped
@@ -49,6 +50,7 @@ public static class Play
 	{
 		Program.Do(line, 0);
 		Engine.Frame(Program.frame);
+		Assert.Empty(Engine.errors);
 	}
 
 	public static Value Ui(string window)

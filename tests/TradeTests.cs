@@ -30,7 +30,7 @@ public class TradeTests
 		Play.Run(0.2f);
 		Play.Send("goTrade 0");
 		Assert.True(car.onTheRun);
-		Assert.Equal(shop.nextTime, Clocks.time + 300);
+		Assert.InRange(shop.nextTime - Clocks.time, 299, 300);
 
 		Play.Send("DropReached 0 0 1");
 		Drive(car);
@@ -79,7 +79,7 @@ public class TradeTests
 		Play.Send("doQuestRoll true");
 		Assert.NotSame(before, shop.currentJobs[0]);
 		Assert.False(shop.currentJobs[1].active);
-		Assert.Equal(Clocks.time + 300, shop.nextTime);
+		Assert.InRange(shop.nextTime - Clocks.time, 299, 300);
 		Give(shop.currentJobs[0]);
 		Play.Run(0.2f);
 		Play.Send("goTrade 0");

@@ -190,7 +190,7 @@ public class MovementHandler
 				else movers[i].mover.Visuals.Invoke("moveTo", (double)movers[i].mover.pos.x,(double)movers[i].mover.pos.y, 0);
 			}
 			if (CameraMovie.isScrolling)followID=-256;
-			if (followID>0 && movers.Count>0 && i<movers.Count && movers[i].mover.ID==followID)
+			if (followID>0 && movers.Count>0 && i>=0 && i<movers.Count && movers[i].mover.ID==followID)
 				CameraMovie.quickCenter(movers[i].mover.Visuals);
 		}
 		for (int i=0; i<nestIDs.Count; i++)

@@ -157,10 +157,13 @@ public class MainMC : Movie
 		PlayerEntities.tryEntityBuy(placing, clip);
 	}
 
-	// a tap on the port
+	// a tap on the port: its bubble calls in the waiting ship, else its window opens
 	public void PortTap()
 	{
-		GUID.toPort();
+		if (Harbor.phase == 3 && !Traning.isActive)
+			Harbor.instance.sendShip();
+		else
+			GUID.toPort();
 	}
 
 	// a tap on a sale sign: the town's or the farm's

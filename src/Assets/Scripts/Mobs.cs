@@ -222,6 +222,7 @@ public class Mobs : MonoBehaviour {
 			return;
 		}
         decoSpawn = true;
+        PlayerItems.tourHid -= count;
         CameraMovie.centerOn( PlayerEntities.premade[2] );
 
         StartCoroutine(waitTillWave());
