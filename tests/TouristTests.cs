@@ -6,6 +6,7 @@ public class TouristTests
 	{
 		for (float t = 0; t < seconds && !done(); t += Program.frame)
 			UnityEngine.Engine.Frame(Program.frame);
+		Assert.Empty(UnityEngine.Engine.errors);
 		Assert.True(done());
 	}
 

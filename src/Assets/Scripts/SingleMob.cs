@@ -10,7 +10,7 @@ public class SingleMob : EntityBase
 	public string goodNeeded = string.Empty;
 	public OrArrow lastShift = OrArrow.left;
 	public int myShop;
-	public bool nested = true;
+	public bool nested;
 	public bool tradeReady;
 	private bool asked;
 
@@ -50,10 +50,18 @@ public class SingleMob : EntityBase
 		{
 			asked = false;
 			goodNeeded = string.Empty;
-			int num = (int)curPos.y ^ (Random.value > 0.5f ? 1 : 2);
-			lastShift = (num ^ (int)curPos.y) == 1 ? OrArrow.right : OrArrow.bottom;
-			curPos = new Vector2(curPos.x, num);
-			trail.Add(Trailer.getCrossroad((int)curPos.x, num, moverType.mob));
+			Vector2 here = Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob);
+			List<Vector2> next = new List<Vector2>();
+			for (int block = 0; block < Landmark.instance.blockRoots.Length - 1; block++)
+				for (int num = 0; num < 4; num++)
+					if (Landmark.townBlockOwned(block) && (block != (int)curPos.x || num != (int)curPos.y)
+						&& Vector2.Distance(here, Trailer.getCrossroad(block, num, moverType.mob)) <= 8 * Entities.cSize)
+						next.Add(new Vector2(block, num));
+			curPos = next[Random.Range(0, next.Count)];
+			Vector2 there = Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob);
+			lastShift = Mathf.Abs(there.x - here.x) > Mathf.Abs(there.y - here.y) ? (there.x > here.x ? OrArrow.right : OrArrow.left)
+				: (there.y > here.y ? OrArrow.bottom : OrArrow.up);
+			trail.Add(there);
 		}
 		Visuals.Invoke("playAnim", "moveLeft", true);
 		MovementHandler.movers.Add(new SingleMover(this, trail));
@@ -67,6 +75,25 @@ public class SingleMob : EntityBase
 			Mobs.instance.mobList.Remove(this);
 			if (Mobs.names.ContainsKey(name))
 				Mobs.names[name]--;
+			return;
+		}
+		if (nested)
+		{
+			// out of the shop after its time there
+			SingleMover leave = new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
+				Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob) });
+			leave.mounted = true;
+			leave.pause(Mobs.instance.shopTime, true);
+			MovementHandler.movers.Add(leave);
+			return;
+		}
+		TownShop shop = PlayerEntities.getByActualSlot(curPos);
+		if (shop != null && shop.canEnter(name))
+		{
+			myShop = shop.ID;
+			Visuals.Invoke("playAnim", "moveLeft", true);
+			MovementHandler.movers.Add(new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
+				shop.tables[Random.Range(0, shop.tables.Count)] * Entities.cSize }));
 			return;
 		}
 		if (!asked && Mobs.askers.Count < 3 && Random.value < 0.5f && !Traning.isActive)
