@@ -7,12 +7,10 @@ using UnityEngine;
 
 // The start: plays Unity's part (the scene and its loop, in real time) and the movies' part (the player's
 // actions, read a line at a time from standard input, sent as the movies' callbacks).
-public static class Program
-{
+public static class Program {
 	public const float frame = 1f / 60f;
 
-	public static int Main(string[] args)
-	{
+	public static int Main(string[] args) {
 		Scene.Build(args.Length > 0 ? args[0] : "save");
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		new Thread(() => {
@@ -24,15 +22,12 @@ public static class Program
 
 		Stopwatch clock = Stopwatch.StartNew();
 		float waitUntil = 0f;
-		while (!Application.isQuitting)
-		{
+		while (!Application.isQuitting) {
 			string line;
-			if (Ready && Time.time >= waitUntil)
-			{
+			if (Ready && Time.time >= waitUntil) {
 				if (lines.TryTake(out line))
 					waitUntil = Do(line, waitUntil);
-				else if (lines.IsCompleted)
-				{
+				else if (lines.IsCompleted) {
 					Engine.Send("OnApplicationPause", true);
 					Application.Quit();
 					break;
@@ -46,23 +41,20 @@ public static class Program
 		return 0;
 	}
 
-	public static bool Ready
-	{
+	public static bool Ready {
 		get { return MainMC.ready && !Game.waitLoad; }
 	}
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 	// one line of input; answers the time until which the next line waits
-	public static float Do(string line, float waitUntil)
-	{
+	public static float Do(string line, float waitUntil) {
 		string[] w = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0 || w[0].StartsWith("#"))
 			return waitUntil;
 		string[] rest = new string[w.Length - 1];
 		Array.Copy(w, 1, rest, 0, rest.Length);
-		switch (w[0])
-		{
+		switch (w[0]) {
 			case "wait":
 				return Time.time + F(w[1]);
 			case "key":
@@ -80,13 +72,11 @@ public static class Program
 				Pinch(F(w[1]));
 				break;
 			default:
-				try
-				{
+				try {
 					if (!CameraMovie.instance.manager.Callback(w[0], rest))
 						Console.WriteLine("host: no callback " + w[0]);
 				}
-				catch (Exception e)
-				{
+				catch (Exception e) {
 					Engine.errors.Add(e);
 					Console.WriteLine("host: " + w[0] + " failed: " + e.Message);
 				}
@@ -96,8 +86,7 @@ public static class Program
 	}
 
 	// two fingers moving apart by D pixels (closer for a negative D), then lifted
-	static void Pinch(float d)
-	{
+	static void Pinch(float d) {
 		Vector2 centre = new Vector2(Screen.width / 2, Screen.height / 2);
 		Vector2 half = new Vector2(100 + Math.Max(0, d) / 2, 0);
 		Vector2 move = new Vector2(d / 2, 0);

@@ -5,10 +5,8 @@ using System.Reflection.Emit;
 using UnityEngine;
 
 // The game's scene: a GameObject per component, with the values that Unity's inspector holds.
-public static class Scene
-{
-	static EntityState State(string name, StateType type, int level = 0, int time = 0, string needs = "", string drops = "", int exp = 0)
-	{
+public static class Scene {
+	static EntityState State(string name, StateType type, int level = 0, int time = 0, string needs = "", string drops = "", int exp = 0) {
 		EntityState s = new EntityState { name = name, type = type, PlayerLevel = level, time = time, requiredItems = Stacks(needs) };
 		foreach (ItemStack drop in Stacks(drops))
 			s.stateDrop.dropItems.Add(new DropItem { itemType = drop.typeName, minCount = drop.count });
@@ -16,8 +14,7 @@ public static class Scene
 		return s;
 	}
 
-	static ItemStack[] Stacks(string list)
-	{
+	static ItemStack[] Stacks(string list) {
 		List<ItemStack> res = new List<ItemStack>();
 		foreach (string pair in list.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 			res.Add(new ItemStack(pair.Split(':')[0], int.Parse(pair.Split(':')[1])));
@@ -26,8 +23,7 @@ public static class Scene
 
 	static Vector2 V(float x, float y) { return new Vector2(x, y); }
 
-	static EntityBase[] Prefabs()
-	{
+	static EntityBase[] Prefabs() {
 		return new EntityBase[] {
 			new Entity { name = "gb_bed", WhoAmI = EntityTypes.GARDENBED, iconID = 1, states = new List<EntityState> {
 				State("empty", StateType.IDLE),
@@ -62,36 +58,30 @@ public static class Scene
 		};
 	}
 
-	static TownShop Shop(string name, int icon, bool isCar, int carLevel, string goods)
-	{
+	static TownShop Shop(string name, int icon, bool isCar, int carLevel, string goods) {
 		return new TownShop { name = name, WhoAmI = EntityTypes.SHOP, iconID = icon, isCar = isCar, carLevel = carLevel,
 			myGoods = new List<string>(goods.Split(',')), tables = new List<Vector2> { V(0, 0), V(1, 0), V(0, 1) },
 			looks = new View { name = "idle", loop = loopType.PERMANENT }, moveBubble = V(0, -20) };
 	}
 
-	static Car Car(string name, int levelNeeded, Vector2 park, params CarLevel[] levels)
-	{
+	static Car Car(string name, int levelNeeded, Vector2 park, params CarLevel[] levels) {
 		return new Car { name = name, WhoAmI = EntityTypes.CAR, levelNeeded = levelNeeded, parkPos = park, selfPos = V(0, 0), levels = levels };
 	}
 
-	static CarLevel Level(int cargo, string face, int icon, string price)
-	{
+	static CarLevel Level(int cargo, string face, int icon, string price) {
 		return new CarLevel { maxCargo = cargo, carFace = face, carIcon = icon, priceToNext = Stacks(price) };
 	}
 
 	// Unity loads the scripts anew with each scene: their static fields start over
-	public static void ResetStatics()
-	{
+	public static void ResetStatics() {
 		foreach (Assembly asm in new Assembly[] { typeof(Game).Assembly })
-			foreach (Type t in asm.GetTypes())
-			{
+			foreach (Type t in asm.GetTypes()) {
 				if (t.IsGenericTypeDefinition || t.IsEnum || t.IsInterface)
 					continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!f.IsLiteral && !f.IsInitOnly)
 						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-				if (t.TypeInitializer != null)
-				{
+				if (t.TypeInitializer != null) {
 					DynamicMethod init = new DynamicMethod("init_" + t.Name, null, Type.EmptyTypes, t, true);
 					ILGenerator il = init.GetILGenerator();
 					il.Emit(OpCodes.Call, t.TypeInitializer);
@@ -106,8 +96,7 @@ public static class Scene
 		Application.internetReachability = NetworkReachability.NotReachable;
 	}
 
-	public static void Build(string saveDir)
-	{
+	public static void Build(string saveDir) {
 		ResetStatics();
 		Application.persistentDataPath = saveDir;
 		new GameObject("Entities").AddComponent<Entities>(e => e.prefabs = Prefabs());

@@ -3,8 +3,7 @@
 using System.Collections.Generic;
 using System.Text.Json;
 
-public class JSONObject
-{
+public class JSONObject {
 	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
 	public Type type = Type.NULL;
@@ -16,8 +15,7 @@ public class JSONObject
 
 	public JSONObject(Type t) { type = t; }
 
-	public JSONObject(string json)
-	{
+	public JSONObject(string json) {
 		if (string.IsNullOrWhiteSpace(json))
 			return;
 		using (JsonDocument doc = JsonDocument.Parse(json))
@@ -26,10 +24,8 @@ public class JSONObject
 
 	JSONObject(JsonElement e) { Read(e); }
 
-	void Read(JsonElement e)
-	{
-		switch (e.ValueKind)
-		{
+	void Read(JsonElement e) {
+		switch (e.ValueKind) {
 			case JsonValueKind.Object:
 				type = Type.OBJECT;
 				foreach (JsonProperty p in e.EnumerateObject())
@@ -46,21 +42,18 @@ public class JSONObject
 		}
 	}
 
-	public void Add(JSONObject obj)
-	{
+	public void Add(JSONObject obj) {
 		if (type == Type.NULL) type = Type.ARRAY;
 		list.Add(obj);
 	}
 
-	public void AddField(string name, JSONObject obj)
-	{
+	public void AddField(string name, JSONObject obj) {
 		if (type == Type.NULL) type = Type.OBJECT;
 		keys.Add(name);
 		list.Add(obj);
 	}
 
-	public void AddField(string name, string val)
-	{
+	public void AddField(string name, string val) {
 		JSONObject s = new JSONObject(Type.STRING);
 		s.str = val;
 		AddField(name, s);
@@ -68,21 +61,17 @@ public class JSONObject
 
 	public bool HasField(string name) { return keys.Contains(name); }
 
-	public JSONObject GetField(string name)
-	{
+	public JSONObject GetField(string name) {
 		int i = keys.IndexOf(name);
 		return i < 0 ? null : list[i];
 	}
 
-	public JSONObject GetField(string name, JSONObject fallback)
-	{
+	public JSONObject GetField(string name, JSONObject fallback) {
 		return HasField(name) ? GetField(name) : fallback;
 	}
 
-	public override string ToString()
-	{
-		switch (type)
-		{
+	public override string ToString() {
+		switch (type) {
 			case Type.STRING: return JsonSerializer.Serialize(str);
 			case Type.NUMBER: return str;
 			case Type.BOOL: return b ? "true" : "false";

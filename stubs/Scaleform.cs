@@ -7,13 +7,11 @@ using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
-namespace Scaleform
-{
+namespace Scaleform {
 	public enum ScaleModeType { SM_NoScale, SM_ShowAll, SM_ExactFit, SM_NoBorder }
 	public enum HitTestType { HitTest_Bounds, HitTest_Shapes, HitTest_ButtonEvents, HitTest_ShapesNoInvisible }
 
-	public class SFMovieCreationParams
-	{
+	public class SFMovieCreationParams {
 		public string MovieName;
 		public int Depth;
 		public ScaleModeType TheScaleModeType;
@@ -21,8 +19,7 @@ namespace Scaleform
 		public bool IsAutoManageViewport;
 	}
 
-	public class Value
-	{
+	public class Value {
 		enum Kind { Undefined, Null, Bool, Number, String, Object, Array }
 		Kind kind;
 		object prim;
@@ -40,8 +37,7 @@ namespace Scaleform
 		internal static Value NewObject(Movie m) { return new Value(Kind.Object, null, m); }
 		static Value Undefined(Movie m) { return new Value(Kind.Undefined, null, m); }
 
-		Value Wrap(object o)
-		{
+		Value Wrap(object o) {
 			if (o is Value) return (Value)o;
 			if (o == null) return new Value(Kind.Null, null, movie);
 			if (o is bool) return new Value(Kind.Bool, o, movie);
@@ -49,10 +45,8 @@ namespace Scaleform
 			return new Value(Kind.Number, Convert.ToDouble(o, CultureInfo.InvariantCulture), movie);
 		}
 
-		Value Own(Value v, string k)
-		{
-			if (v.parent == null && v != this)
-			{
+		Value Own(Value v, string k) {
+			if (v.parent == null && v != this) {
 				v.parent = this;
 				v.key = k;
 				if (v.movie == null) v.movie = movie;
@@ -60,17 +54,14 @@ namespace Scaleform
 			return v;
 		}
 
-		public void SetMember(string name, object value)
-		{
+		public void SetMember(string name, object value) {
 			if (kind != Kind.Array) kind = Kind.Object;
 			if (!members.ContainsKey(name)) keys.Add(name);
 			members[name] = Own(Wrap(value), name);
 		}
 
-		public Value GetMember(string name)
-		{
-			if (!members.ContainsKey(name))
-			{
+		public Value GetMember(string name) {
+			if (!members.ContainsKey(name)) {
 				SetMember(name, NewObject(movie));
 				// a window of the UI movie starts closed
 				if (movie != null && movie.isUI && this == movie.root) members[name].SetMember("isOpen", false);
@@ -82,8 +73,7 @@ namespace Scaleform
 
 		public uint GetArraySize() { return (uint)elements.Count; }
 
-		public void SetArraySize(uint size)
-		{
+		public void SetArraySize(uint size) {
 			kind = Kind.Array;
 			while (elements.Count > size) elements.RemoveAt(elements.Count - 1);
 			while (elements.Count < size) elements.Add(Undefined(movie));
@@ -91,8 +81,7 @@ namespace Scaleform
 
 		public Value GetElement(uint index) { return index < elements.Count ? elements[(int)index] : Undefined(movie); }
 
-		public void SetElement(uint index, object value)
-		{
+		public void SetElement(uint index, object value) {
 			if (index >= elements.Count) SetArraySize(index + 1);
 			elements[(int)index] = Own(Wrap(value), index.ToString());
 		}
@@ -100,10 +89,8 @@ namespace Scaleform
 		public bool IsNull() { return kind == Kind.Null; }
 		public bool IsUndefined() { return kind == Kind.Undefined; }
 
-		public bool GetBool()
-		{
-			switch (kind)
-			{
+		public bool GetBool() {
+			switch (kind) {
 				case Kind.Bool: return (bool)prim;
 				case Kind.Number: return (double)prim != 0 && !double.IsNaN((double)prim);
 				case Kind.String: return ((string)prim).Length > 0;
@@ -112,10 +99,8 @@ namespace Scaleform
 			return false;
 		}
 
-		public double GetNumber()
-		{
-			switch (kind)
-			{
+		public double GetNumber() {
+			switch (kind) {
 				case Kind.Bool: return (bool)prim ? 1 : 0;
 				case Kind.Number: return (double)prim;
 				case Kind.String:
@@ -129,10 +114,8 @@ namespace Scaleform
 		public string GetString() { return kind == Kind.Undefined || kind == Kind.Null ? string.Empty : ToString(); }
 		public static explicit operator bool(Value v) { return v != null && v.GetBool(); }
 
-		public override string ToString()
-		{
-			switch (kind)
-			{
+		public override string ToString() {
+			switch (kind) {
 				case Kind.Undefined: return "undefined";
 				case Kind.Null: return "null";
 				case Kind.Bool: return (bool)prim ? "true" : "false";
@@ -144,52 +127,43 @@ namespace Scaleform
 
 		string path { get { return parent == null || parent == movie?.root ? key : parent.path + "." + key; } }
 
-		Value window
-		{
-			get
-			{
+		Value window {
+			get {
 				for (Value v = this; v != null; v = v.parent)
 					if (v.parent != null && v.parent == movie.root) return v;
 				return null;
 			}
 		}
 
-		void Flatten(string prefix, List<string> into)
-		{
+		void Flatten(string prefix, List<string> into) {
 			foreach (string k in keys)
 				members[k].FlattenAs(prefix + k, into, this);
 			for (int i = 0; i < elements.Count; i++)
 				elements[i].FlattenAs(prefix + i, into, this);
 		}
 
-		void FlattenAs(string name, List<string> into, Value owner)
-		{
-			if (kind == Kind.Object || kind == Kind.Array)
-			{
+		void FlattenAs(string name, List<string> into, Value owner) {
+			if (kind == Kind.Object || kind == Kind.Array) {
 				if (parent == owner) Flatten(name + ".", into);
 			}
 			else if (kind != Kind.Undefined) into.Add(name + "=" + this);
 		}
 
-		public Value Invoke(string name, params object[] args)
-		{
+		public Value Invoke(string name, params object[] args) {
 			if (args == null) args = new object[] { null };
 			calls.Add(name);
 			Value answer = NewObject(movie);
 			if (name == "open" || name == "close") SetMember("isOpen", name == "open");
-			if (name == "closeAllWindows")
-			{
+			if (name == "closeAllWindows") {
 				List<string> closed = new List<string>();
 				foreach (string k in keys)
-					if (members[k].members.ContainsKey("isOpen") && members[k].members["isOpen"].GetBool())
-					{
+					if (members[k].members.ContainsKey("isOpen") && members[k].members["isOpen"].GetBool()) {
 						members[k].SetMember("isOpen", false);
 						closed.Add(k);
 					}
 				if (closed.Count > 0) Console.WriteLine("ui: closeAllWindows: " + string.Join(", ", closed));
 			}
-			if (name == "checkAllWindows")
-			{
+			if (name == "checkAllWindows") {
 				bool open = false;
 				foreach (Value w in members.Values)
 					if (w.members.ContainsKey("isOpen") && w.members["isOpen"].GetBool()) open = true;
@@ -201,8 +175,7 @@ namespace Scaleform
 			return answer;
 		}
 
-		internal void PrintWindow(string name)
-		{
+		internal void PrintWindow(string name) {
 			Value w = window;
 			if (w == null) return;
 			List<string> values = new List<string>();
@@ -211,8 +184,7 @@ namespace Scaleform
 		}
 	}
 
-	public class Movie
-	{
+	public class Movie {
 		public SFManager SFMgr;
 		internal Value root;
 		internal int createdFrame;
@@ -220,8 +192,7 @@ namespace Scaleform
 		public bool isUI, isMap;
 		static readonly string[] mapPrints = { "CreateEntity", "DestroyEntity", "bubble", "flyItem", "MoveViewPort", "SetZoom" };
 
-		public Movie(SFManager sfmgr, SFMovieCreationParams cp)
-		{
+		public Movie(SFManager sfmgr, SFMovieCreationParams cp) {
 			SFMgr = sfmgr;
 			root = Value.NewObject(this);
 			isUI = cp.MovieName == "MainInterface.swf";
@@ -230,12 +201,10 @@ namespace Scaleform
 			sfmgr.movies.Add(this);
 		}
 
-		internal void Print(Value target, string name, object[] args)
-		{
+		internal void Print(Value target, string name, object[] args) {
 			if (isUI)
 				target.PrintWindow(name);
-			else if (isMap && Array.IndexOf(mapPrints, name) >= 0)
-			{
+			else if (isMap && Array.IndexOf(mapPrints, name) >= 0) {
 				List<object> shown = new List<object>(args);
 				if (target != root) shown.Insert(0, target);
 				Console.WriteLine("map: " + name + " " + string.Join(" ", shown.ConvertAll(a =>
@@ -247,27 +216,22 @@ namespace Scaleform
 
 		public Value CreateObject(string className) { return Value.NewObject(this); }
 
-		public bool DoHitTest(float x, float y, HitTestType type)
-		{
+		public bool DoHitTest(float x, float y, HitTestType type) {
 			return root.Invoke("checkAllWindows").GetBool();
 		}
 
-		public void HandleMouseEvent(float x, float y, int state, int button, float scroll, ref bool consumed)
-		{
+		public void HandleMouseEvent(float x, float y, int state, int button, float scroll, ref bool consumed) {
 			if (isUI && state == 1) Console.WriteLine("ui: press " + x + " " + y);
 		}
 
 		public void Destroy() { SFMgr.movies.Remove(this); }
 	}
 
-	public class SFManager
-	{
+	public class SFManager {
 		public List<Movie> movies = new List<Movie>();
 
-		internal void Advance()
-		{
-			foreach (Movie m in movies.ToArray())
-			{
+		internal void Advance() {
+			foreach (Movie m in movies.ToArray()) {
 				if (m.registered || m.createdFrame >= Time.frameCount) continue;
 				m.registered = true;
 				m.GetType().GetMethod("OnRegisterSWFCallback")?.Invoke(m, new object[] { m.root });
@@ -275,21 +239,17 @@ namespace Scaleform
 		}
 
 		// A call that a movie's ActionScript makes through ExternalInterface: the UI's first, then the map's.
-		public bool Callback(string name, string[] words)
-		{
+		public bool Callback(string name, string[] words) {
 			List<Movie> order = movies.FindAll(m => m.isUI);
 			order.AddRange(movies.FindAll(m => !m.isUI));
-			foreach (Movie m in order)
-			{
+			foreach (Movie m in order) {
 				MethodInfo method = m.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance);
 				if (method == null) continue;
 				ParameterInfo[] ps = method.GetParameters();
 				object[] args = new object[ps.Length];
-				for (int i = 0; i < ps.Length; i++)
-				{
+				for (int i = 0; i < ps.Length; i++) {
 					Type t = ps[i].ParameterType;
-					if (t == typeof(Value))
-					{
+					if (t == typeof(Value)) {
 						Value list = m.CreateObject("Array");
 						list.SetArraySize(0);
 						for (int j = i; j < words.Length; j++) list.SetElement((uint)(j - i), words[j]);
@@ -310,26 +270,22 @@ namespace Scaleform
 		}
 	}
 
-	public class SFCamera : MonoBehaviour
-	{
+	public class SFCamera : MonoBehaviour {
 		protected SFManager SFMgr;
 		public string licenseKey;
 
-		public IEnumerator Start()
-		{
+		public IEnumerator Start() {
 			SFMgr = new SFManager();
 			yield break;
 		}
 
-		public void Update()
-		{
+		public void Update() {
 			SFMgr.Advance();
 		}
 
 		public virtual void OnGUI() { }
 
-		protected SFMovieCreationParams CreateMovieCreationParams(string swfName, int depth)
-		{
+		protected SFMovieCreationParams CreateMovieCreationParams(string swfName, int depth) {
 			return new SFMovieCreationParams { MovieName = swfName, Depth = depth };
 		}
 

@@ -5,10 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace UnityEngine
-{
-	public struct Vector2
-	{
+namespace UnityEngine {
+	public struct Vector2 {
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero { get { return new Vector2(0, 0); } }
@@ -24,8 +22,7 @@ namespace UnityEngine
 		public override string ToString() { return "(" + x + ", " + y + ")"; }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta)
-		{
+		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta) {
 			Vector2 d = target - current;
 			float m = d.magnitude;
 			if (m <= maxDelta || m == 0f) return target;
@@ -34,14 +31,12 @@ namespace UnityEngine
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 	}
 
-	public struct Vector3
-	{
+	public struct Vector3 {
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 	}
 
-	public static class Mathf
-	{
+	public static class Mathf {
 		public static int Abs(int v) { return Math.Abs(v); }
 		public static float Abs(float v) { return Math.Abs(v); }
 		public static int CeilToInt(float v) { return (int)Math.Ceiling(v); }
@@ -56,8 +51,7 @@ namespace UnityEngine
 		public static float Sqrt(float v) { return (float)Math.Sqrt(v); }
 	}
 
-	public static class Random
-	{
+	public static class Random {
 		static System.Random rnd = new System.Random();
 		public static void InitState(int seed) { rnd = new System.Random(seed); }
 		public static int Range(int min, int max) { return max <= min ? min : rnd.Next(min, max); }
@@ -65,14 +59,12 @@ namespace UnityEngine
 		public static float value { get { return (float)rnd.NextDouble(); } }
 	}
 
-	public static class Debug
-	{
+	public static class Debug {
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.WriteLine("error: " + message); }
 	}
 
-	public static class Time
-	{
+	public static class Time {
 		public static float time;
 		public static float deltaTime;
 		public static int frameCount;
@@ -81,8 +73,7 @@ namespace UnityEngine
 	public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-	public static class Application
-	{
+	public static class Application {
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static string dataPath = "/data/app/eden_google";
 		public static string persistentDataPath = "save";
@@ -94,8 +85,7 @@ namespace UnityEngine
 
 	public static class SleepTimeout { public const int NeverSleep = -1; }
 
-	public static class Screen
-	{
+	public static class Screen {
 		public static int width = 1280;
 		public static int height = 720;
 		public static int sleepTimeout;
@@ -104,15 +94,13 @@ namespace UnityEngine
 	public enum KeyCode { None, Escape }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public struct Touch
-	{
+	public struct Touch {
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
-	public static class Input
-	{
+	public static class Input {
 		public static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		public static bool mouseHeld, mouseUp;
 		public static Vector3 mousePosition;
@@ -123,26 +111,22 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return mouseUp; }
 	}
 
-	public class UnityException : Exception
-	{
+	public class UnityException : Exception {
 		public UnityException(string message) : base(message) { }
 	}
 
-	public class Object
-	{
+	public class Object {
 		public string name = string.Empty;
 	}
 
-	public class GameObject : Object
-	{
+	public class GameObject : Object {
 		public List<MonoBehaviour> components = new List<MonoBehaviour>();
 		bool active = true;
 		public GameObject(string name) { this.name = name; }
 		public bool activeSelf { get { return active; } }
 		public void SetActive(bool value) { active = value; }
 
-		public T AddComponent<T>(Action<T> inspector = null) where T : MonoBehaviour, new()
-		{
+		public T AddComponent<T>(Action<T> inspector = null) where T : MonoBehaviour, new() {
 			T c = new T();
 			c.gameObject = this;
 			c.name = name;
@@ -155,27 +139,23 @@ namespace UnityEngine
 
 	public class Behaviour : Object { }
 
-	public class Coroutine
-	{
+	public class Coroutine {
 		internal IEnumerator routine;
 		internal float waitUntil;
 	}
 
 	public class YieldInstruction { }
 
-	public class WaitForSeconds : YieldInstruction
-	{
+	public class WaitForSeconds : YieldInstruction {
 		public float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class MonoBehaviour : Behaviour
-	{
+	public class MonoBehaviour : Behaviour {
 		public GameObject gameObject;
 		internal bool started;
 
-		public Coroutine StartCoroutine(IEnumerator routine)
-		{
+		public Coroutine StartCoroutine(IEnumerator routine) {
 			Coroutine c = new Coroutine { routine = routine };
 			Engine.Advance(c);
 			if (c.routine != null) Engine.coroutines.Add(c);
@@ -184,16 +164,14 @@ namespace UnityEngine
 	}
 
 	// The loop that Unity runs: the host (and the tests) drive it a frame at a time.
-	public static class Engine
-	{
+	public static class Engine {
 		public const float fixedStep = 0.02f;
 		public static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		static float fixedTime;
 		const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		public static void Reset()
-		{
+		public static void Reset() {
 			behaviours.Clear();
 			coroutines.Clear();
 			errors.Clear();
@@ -203,14 +181,12 @@ namespace UnityEngine
 			Application.isQuitting = false;
 		}
 
-		internal static void Add(MonoBehaviour c)
-		{
+		internal static void Add(MonoBehaviour c) {
 			behaviours.Add(c);
 			Call(c, "Awake");
 		}
 
-		static MethodInfo Find(Type t, string name)
-		{
+		static MethodInfo Find(Type t, string name) {
 			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(all))
 					if (m.Name == name && m.GetParameters().Length == 0)
@@ -218,19 +194,16 @@ namespace UnityEngine
 			return null;
 		}
 
-		static object Call(MonoBehaviour c, string name)
-		{
+		static object Call(MonoBehaviour c, string name) {
 			MethodInfo m = Find(c.GetType(), name);
 			if (m == null) return null;
 			try { return m.Invoke(c, null); }
 			catch (TargetInvocationException e) { Failed(e.InnerException); return null; }
 		}
 
-		public static void Send(string name, object arg)
-		{
+		public static void Send(string name, object arg) {
 			foreach (MonoBehaviour c in behaviours.ToArray())
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
+				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 					MethodInfo m = t.GetMethod(name, all);
 					if (m == null) continue;
 					try { m.Invoke(c, new object[] { arg }); }
@@ -239,10 +212,8 @@ namespace UnityEngine
 				}
 		}
 
-		public static void Frame(float dt)
-		{
-			foreach (MonoBehaviour c in behaviours.ToArray())
-			{
+		public static void Frame(float dt) {
+			foreach (MonoBehaviour c in behaviours.ToArray()) {
 				if (c.started || !c.gameObject.activeSelf) continue;
 				c.started = true;
 				IEnumerator r = Call(c, "Start") as IEnumerator;
@@ -252,8 +223,7 @@ namespace UnityEngine
 			Time.time += dt;
 			Time.frameCount++;
 			bool fixedRan = false;
-			while (fixedTime + fixedStep <= Time.time)
-			{
+			while (fixedTime + fixedStep <= Time.time) {
 				fixedRan = true;
 				fixedTime += fixedStep;
 				foreach (MonoBehaviour c in behaviours.ToArray())
@@ -272,19 +242,16 @@ namespace UnityEngine
 		public static List<Exception> errors = new List<Exception>();
 
 		// as Unity does, an exception in a script is logged and the game goes on
-		static void Failed(Exception e)
-		{
+		static void Failed(Exception e) {
 			errors.Add(e);
 			Debug.LogError(e.GetType().Name + ": " + e.Message);
 		}
 
-		internal static void Advance(Coroutine c)
-		{
+		internal static void Advance(Coroutine c) {
 			bool more;
 			try { more = c.routine.MoveNext(); }
 			catch (Exception e) { Failed(e); more = false; }
-			if (!more)
-			{
+			if (!more) {
 				c.routine = null;
 				return;
 			}
@@ -293,14 +260,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class AndroidJavaObject : IDisposable
-	{
+	public class AndroidJavaObject : IDisposable {
 		protected string className;
 		public AndroidJavaObject() { }
 		public AndroidJavaObject(string className) { this.className = className; }
 
-		protected static T Answer<T>(string name, object[] args)
-		{
+		protected static T Answer<T>(string name, object[] args) {
 			Console.WriteLine("android: " + name + "(" + string.Join(", ", args) + ")");
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject();
 			return default(T);
@@ -311,23 +276,19 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
-	public class AndroidJavaClass : AndroidJavaObject
-	{
+	public class AndroidJavaClass : AndroidJavaObject {
 		public AndroidJavaClass(string className) : base(className) { }
 		public T CallStatic<T>(string name, params object[] args) { return Answer<T>(name, args); }
 	}
 }
 
-namespace UnityEngine
-{
-	public class AudioClip : Object
-	{
+namespace UnityEngine {
+	public class AudioClip : Object {
 		public AudioClip(string name) { this.name = name; }
 	}
 
 	// The phone's speaker: what is played is printed.
-	public class AudioSource : Behaviour
-	{
+	public class AudioSource : Behaviour {
 		public void PlayOneShot(AudioClip clip) { Console.WriteLine("sound: " + clip.name); }
 	}
 }

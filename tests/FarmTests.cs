@@ -1,12 +1,10 @@
 using Xunit;
 
-public class FarmTests
-{
+public class FarmTests {
 	static Entity Bed(int n) { return PlayerEntities.instance.farmEntities.FindAll(e => e.name == "gb_bed")[n]; }
 
 	[Fact]
-	public void SeedPlantedThenHarvested()
-	{
+	public void SeedPlantedThenHarvested() {
 		Play.Free();
 		Entity bed = Bed(0);
 		Play.Send("openUp " + bed.ID);
@@ -33,14 +31,12 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void CraftQueuedFinishedAndCollected()
-	{
+	public void CraftQueuedFinishedAndCollected() {
 		Play.Free();
 		Entity bakery = Play.Find<Entity>("fc_bakery");
 		PlayerItems.AddItem("wheat", 10);
 		Play.Send("openUp " + bakery.ID);
-		for (int i = 0; i < 4; i++)
-		{
+		for (int i = 0; i < 4; i++) {
 			Play.Send("DragItem _none_ bread");
 			Play.Send("OnMenuDrop " + bakery.ID);
 		}
@@ -56,8 +52,7 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void CraftShortOfGoodsGoesThroughTheNaWindow()
-	{
+	public void CraftShortOfGoodsGoesThroughTheNaWindow() {
 		Play.Free();
 		Entity bakery = Play.Find<Entity>("fc_bakery");
 		PlayerItems.RemoveItem("wheat", 4);
@@ -75,8 +70,7 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void LastSeedAsksFirst()
-	{
+	public void LastSeedAsksFirst() {
 		Play.Free();
 		Entity bakery = Play.Find<Entity>("fc_bakery");
 		PlayerItems.RemoveItem("wheat", 3);
@@ -90,8 +84,7 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void AnimalFedThenHarvested()
-	{
+	public void AnimalFedThenHarvested() {
 		Play.Free();
 		Petholder nest = Play.Find<Petholder>("nest_chicken");
 		Entity hen = nest.petsInside[0];
@@ -112,8 +105,7 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void BoostCostsRubiesAndNeedsThem()
-	{
+	public void BoostCostsRubiesAndNeedsThem() {
 		Play.Free();
 		Entity bakery = Play.Find<Entity>("fc_bakery");
 		bakery.action("bread");
@@ -130,8 +122,7 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void FactorySlotBoughtUpToItsMax()
-	{
+	public void FactorySlotBoughtUpToItsMax() {
 		Play.Free();
 		Entity mill = Play.Find<Entity>("fc_feedmill");
 		Play.Send("addSlot " + mill.ID);
@@ -146,8 +137,7 @@ public class FarmTests
 	}
 
 	[Fact]
-	public void TreeCutTakesItsTool()
-	{
+	public void TreeCutTakesItsTool() {
 		Play.Free();
 		Plant old = PlayerEntities.instance.farmEntities.Find(e => e is Plant && ((Plant)e).maxDrops == 0) as Plant;
 		Play.Send("openUp " + old.ID);

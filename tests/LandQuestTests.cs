@@ -1,11 +1,9 @@
 using System.IO;
 using Xunit;
 
-public class LandQuestTests
-{
+public class LandQuestTests {
 	[Fact]
-	public void TownAndFarmBlocksBought()
-	{
+	public void TownAndFarmBlocksBought() {
 		string dir = Play.Free();
 		Player.instance.level = 3;
 		int bricks = Landmark.allBricks.Count;
@@ -27,8 +25,7 @@ public class LandQuestTests
 	}
 
 	[Fact]
-	public void LandNeedsItsLevelAndCoins()
-	{
+	public void LandNeedsItsLevelAndCoins() {
 		Play.Free();
 		Play.Send("SaleTap true");
 		Assert.Equal("Нужен уровень 3", Play.Text(GUID.terrMenu, "txtText"));
@@ -42,8 +39,7 @@ public class LandQuestTests
 	}
 
 	[Fact]
-	public void QuestAdvancedByPlayBoostedAndCollected()
-	{
+	public void QuestAdvancedByPlayBoostedAndCollected() {
 		Play.Free();
 		Play.Send("OpenQuest q_baker");
 		Assert.Equal("Испеките хлеб и отвезите его в пекарню", Play.Text(GUID.questMenu, "txtText"));
@@ -72,8 +68,7 @@ public class LandQuestTests
 	}
 
 	[Fact]
-	public void QuestProgressFromSpentItemsNeedsRubiesToBoost()
-	{
+	public void QuestProgressFromSpentItemsNeedsRubiesToBoost() {
 		Play.Free();
 		StoryList.onItemSpend("apple", 1);
 		Play.Send("OpenQuest q_tourist");

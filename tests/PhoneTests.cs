@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using Xunit;
 
-public class PhoneTests
-{
-	static string Printed(Action act)
-	{
+public class PhoneTests {
+	static string Printed(Action act) {
 		StringWriter w = new StringWriter();
 		TextWriter old = Console.Out;
 		Console.SetOut(w);
@@ -15,8 +13,7 @@ public class PhoneTests
 	}
 
 	[Fact]
-	public void FriendWorksInAFactoryAndCutsItsTime()
-	{
+	public void FriendWorksInAFactoryAndCutsItsTime() {
 		Play.Free();
 		Entity bakery = Play.Find<Entity>("fc_bakery");
 		bakery.action("bread");
@@ -33,8 +30,7 @@ public class PhoneTests
 	}
 
 	[Fact]
-	public void FriendsListAndInvitesOfflineAndOnline()
-	{
+	public void FriendsListAndInvitesOfflineAndOnline() {
 		Play.Free();
 		Play.Send("callFriend true");
 		Assert.Equal("Anna", GUID.friendMenu.GetMember("dataProvider").GetElement(0).GetMember("txtName").GetString());
@@ -49,8 +45,7 @@ public class PhoneTests
 	}
 
 	[Fact]
-	public void PurchaseStaysUnpaid()
-	{
+	public void PurchaseStaysUnpaid() {
 		Play.Free();
 		Play.Send("BankOpen false");
 		Assert.Equal("10", Play.Text(GUID.bankMenu.GetMember("BankObject1"), "txtReward"));
@@ -62,8 +57,7 @@ public class PhoneTests
 	}
 
 	[Fact]
-	public void LanguageAndSoundChangedAndKept()
-	{
+	public void LanguageAndSoundChangedAndKept() {
 		string dir = Play.Free();
 		Play.Send("changeLang 2");
 		Assert.Equal("Settings", Play.Text(GUID.settingsMenu, "txtName"));
@@ -80,8 +74,7 @@ public class PhoneTests
 	}
 
 	[Fact]
-	public void PushesScheduledFromTheFarmsTimers()
-	{
+	public void PushesScheduledFromTheFarmsTimers() {
 		Play.Free();
 		Play.Find<Entity>("fc_bakery").action("bread");
 		string pushes = Printed(() => UnityEngine.Engine.Send("OnApplicationPause", true));

@@ -7,10 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // the game as the host joins it: the scene, its loop, and the movies' callbacks
-public static class Play
-{
-	public static string Start(string dir = null)
-	{
+public static class Play {
+	public static string Start(string dir = null) {
 		dir = dir ?? Path.Combine(Path.GetTempPath(), "resort-" + Guid.NewGuid().ToString("N"));
 		Scene.Build(dir);
 		UnityEngine.Random.InitState(7);
@@ -21,50 +19,42 @@ public static class Play
 	}
 
 	// a started game with the tutorial already over
-	public static string Free(string dir = null)
-	{
+	public static string Free(string dir = null) {
 		dir = Start(dir);
 		Traning.currentState = TranStates.END_TRANING;
 		return dir;
 	}
 
-	public static void Run(float seconds)
-	{
+	public static void Run(float seconds) {
 		for (float t = 0; t < seconds; t += Program.frame)
 			Engine.Frame(Program.frame);
 		Assert.Empty(Engine.errors);
 	}
 
 	// runs the loop until the game's clock (the phone's, in whole seconds) has stepped
-	public static void Tick()
-	{
+	public static void Tick() {
 		long now = Clocks.time;
-		for (int i = 0; i < 200 && Clocks.time == now; i++)
-		{
+		for (int i = 0; i < 200 && Clocks.time == now; i++) {
 			Engine.Frame(Program.frame);
 			System.Threading.Thread.Sleep(10);
 		}
 	}
 
-	public static void Send(string line)
-	{
+	public static void Send(string line) {
 		Program.Do(line, 0);
 		Engine.Frame(Program.frame);
 		Assert.Empty(Engine.errors);
 	}
 
-	public static Value Ui(string window)
-	{
+	public static Value Ui(string window) {
 		return GUID.UIroot.GetMember(window);
 	}
 
-	public static string Text(Value window, string field)
-	{
+	public static string Text(Value window, string field) {
 		return window.GetMember(field).GetMember("text").GetString();
 	}
 
-	public static T Find<T>(string name) where T : EntityBase
-	{
+	public static T Find<T>(string name) where T : EntityBase {
 		foreach (EntityBase e in PlayerEntities.instance.farmEntities)
 			if (e.name == name && e is T) return (T)e;
 		foreach (EntityBase e in PlayerEntities.instance.buildings)

@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using Xunit;
 
-public class ProgressTests
-{
+public class ProgressTests {
 	[Fact]
-	public void ExpRaisesTheLevelWithItsBonusAndWindow()
-	{
+	public void ExpRaisesTheLevelWithItsBonusAndWindow() {
 		Play.Free();
 		PlayerItems.AddItem("exp", 25, PlayerEntities.premade[0]);
 		Assert.Equal(1, Player.instance.level);
@@ -23,8 +21,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void DropReachedSettlesEachCounter()
-	{
+	public void DropReachedSettlesEachCounter() {
 		Play.Free();
 		PlayerItems.AddItem("coin", 30, PlayerEntities.premade[0]);
 		PlayerItems.AddItem("ruby", 2, PlayerEntities.premade[0]);
@@ -39,8 +36,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void DailyBonusOnTheNextDayAndRowBrokenByAMissedDay()
-	{
+	public void DailyBonusOnTheNextDayAndRowBrokenByAMissedDay() {
 		string dir = Play.Free();
 		Play.Send("BonusClose true");
 		Assert.Equal(550, PlayerItems.itemCount("coin"));
@@ -64,8 +60,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void RatingAskedFromLevelFiveUntilRated()
-	{
+	public void RatingAskedFromLevelFiveUntilRated() {
 		string dir = Play.Free();
 		Player.instance.level = 5;
 		Play.Send("online yes");

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using Scaleform;
 using Xunit;
 
-public class ShopTests
-{
+public class ShopTests {
 	[Fact]
-	public void BuildingBoughtWithCoinsAndPlaced()
-	{
+	public void BuildingBoughtWithCoinsAndPlaced() {
 		string dir = Play.Free();
 		int beds = PlayerEntities.getSingleCount("gb_bed");
 		Play.Send("ShopDrag gb_bed");
@@ -22,8 +20,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void BuildingShortOfCoinsBoughtThroughNaBuy()
-	{
+	public void BuildingShortOfCoinsBoughtThroughNaBuy() {
 		Play.Free();
 		PlayerItems.RemoveItem("coin", 460);
 		Play.Send("ShopDrag nest_chicken");
@@ -40,8 +37,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void ShopLocksAndOrder()
-	{
+	public void ShopLocksAndOrder() {
 		Play.Free();
 		Dictionary<string, ShopType> types = ShopTable.getTypes(new Dictionary<string, int> { { "fc_bakery", 1 } });
 		Assert.Equal(disableType.NEEDLEVEL, types["tr_apple"].disabled);

@@ -1,11 +1,9 @@
 using System.IO;
 using Xunit;
 
-public class StartTests
-{
+public class StartTests {
 	[Fact]
-	public void NewProfileReachesReadyGameWithHud()
-	{
+	public void NewProfileReachesReadyGameWithHud() {
 		string dir = Play.Start();
 		Assert.Equal(1, Player.instance.level);
 		Assert.Equal(500, PlayerItems.itemCount("coin"));
@@ -17,8 +15,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void SaveAndLoadGiveBackTheSameGame()
-	{
+	public void SaveAndLoadGiveBackTheSameGame() {
 		string dir = Play.Free();
 		Petholder nest = Play.Find<Petholder>("nest_chicken");
 		nest.petsInside[0].action("fed");

@@ -1,17 +1,14 @@
 using Xunit;
 
-public class TouristTests
-{
-	static void Until(System.Func<bool> done, float seconds = 120f)
-	{
+public class TouristTests {
+	static void Until(System.Func<bool> done, float seconds = 120f) {
 		for (float t = 0; t < seconds && !done(); t += Program.frame)
 			UnityEngine.Engine.Frame(Program.frame);
 		Assert.Empty(UnityEngine.Engine.errors);
 		Assert.True(done());
 	}
 
-	static void FinishFountain()
-	{
+	static void FinishFountain() {
 		Decor fountain = Play.Find<Decor>("dec_fountain");
 		PlayerItems.AddItem("hammer", 1);
 		PlayerItems.AddItem("boards", 2);
@@ -21,8 +18,7 @@ public class TouristTests
 	}
 
 	[Fact]
-	public void TouristSpawnedAsksAndIsFed()
-	{
+	public void TouristSpawnedAsksAndIsFed() {
 		Play.Free();
 		FinishFountain();
 		Until(() => Mobs.askers.Count > 0, 300f);
@@ -46,8 +42,7 @@ public class TouristTests
 	}
 
 	[Fact]
-	public void ShipArrivesPaysItsTouristsAndComesAgain()
-	{
+	public void ShipArrivesPaysItsTouristsAndComesAgain() {
 		Play.Free();
 		Until(() => Harbor.phase == 0);
 		Assert.Equal(510, PlayerItems.itemCount("coin"));
@@ -67,8 +62,7 @@ public class TouristTests
 	}
 
 	[Fact]
-	public void HotelGradesWithItsTourists()
-	{
+	public void HotelGradesWithItsTourists() {
 		Play.Free();
 		Play.Send("openHotel true");
 		Assert.Equal("10", Play.Text(GUID.hotelMenu, "txtCoin"));
@@ -81,8 +75,7 @@ public class TouristTests
 	}
 
 	[Fact]
-	public void HotelProfitAndStars()
-	{
+	public void HotelProfitAndStars() {
 		Play.Free();
 		Assert.Equal(5, Hotel.profit(-1));
 		Assert.Equal(5, Hotel.profit(3));

@@ -1,23 +1,19 @@
 using System.Collections.Generic;
 using Xunit;
 
-public class TradeTests
-{
-	static void Give(TraderLot lot)
-	{
+public class TradeTests {
+	static void Give(TraderLot lot) {
 		foreach (KeyValuePair<string, int> pair in lot.requiredItems)
 			PlayerItems.AddItem(pair.Key, pair.Value);
 	}
 
-	static void Drive(Car car)
-	{
+	static void Drive(Car car) {
 		for (int i = 0; i < 3000 && car.forward; i++)
 			UnityEngine.Engine.Frame(Program.frame);
 	}
 
 	[Fact]
-	public void LotSentCarThereAndBackShopPays()
-	{
+	public void LotSentCarThereAndBackShopPays() {
 		Play.Free();
 		TownShop shop = Play.Find<TownShop>("sh_bakery");
 		Car car = CarPark.instance.delivery;
@@ -44,8 +40,7 @@ public class TradeTests
 	}
 
 	[Fact]
-	public void LotShortOfGoodsThroughNaBuyAndCarAlreadyOut()
-	{
+	public void LotShortOfGoodsThroughNaBuyAndCarAlreadyOut() {
 		Play.Free();
 		TownShop shop = Play.Find<TownShop>("sh_bakery");
 		TownShop market = Play.Find<TownShop>("sh_market");
@@ -69,8 +64,7 @@ public class TradeTests
 	}
 
 	[Fact]
-	public void RollDrawsNewLotsAndRests()
-	{
+	public void RollDrawsNewLotsAndRests() {
 		Play.Free();
 		TownShop shop = Play.Find<TownShop>("sh_bakery");
 		Play.Send("openUp " + shop.ID);
@@ -90,8 +84,7 @@ public class TradeTests
 	}
 
 	[Fact]
-	public void WagonRepairedRoamsAndComesHome()
-	{
+	public void WagonRepairedRoamsAndComesHome() {
 		Play.Free();
 		Car wagon = CarPark.instance.fruit;
 		Play.Send("openUp " + wagon.ID);

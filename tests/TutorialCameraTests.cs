@@ -2,11 +2,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class TutorialCameraTests
-{
+public class TutorialCameraTests {
 	[Fact]
-	public void NewGameInTheTutorialFollowedThenStopped()
-	{
+	public void NewGameInTheTutorialFollowedThenStopped() {
 		string dir = Play.Start();
 		Assert.Equal(TranStates.HELLO_1, Traning.currentState);
 		Assert.Equal("Добро пожаловать на курорт! (1)", Play.Text(Traning.window, "txtText"));
@@ -31,8 +29,7 @@ public class TutorialCameraTests
 	}
 
 	[Fact]
-	public void DragPansAndPinchZoomsWithinBounds()
-	{
+	public void DragPansAndPinchZoomsWithinBounds() {
 		Play.Free();
 		Play.Run(3f);
 		GUID.UIroot.Invoke("closeAllWindows");
@@ -55,8 +52,7 @@ public class TutorialCameraTests
 	}
 
 	[Fact]
-	public void PressOnAnOpenWindowReachesTheUi()
-	{
+	public void PressOnAnOpenWindowReachesTheUi() {
 		Play.Free();
 		Play.Send("openHotel true");
 		Play.Run(3f);
@@ -68,8 +64,7 @@ public class TutorialCameraTests
 	}
 
 	[Fact]
-	public void CenteringGlidesToItsPointInsideTheBounds()
-	{
+	public void CenteringGlidesToItsPointInsideTheBounds() {
 		Play.Free();
 		Play.Run(3f);
 		Scaleform.Value spot = PlayerEntities.premade[0];
@@ -85,8 +80,7 @@ public class TutorialCameraTests
 	}
 
 	[Fact]
-	public void ClockStepsHideTheBarsAndPlayQueuedAnimations()
-	{
+	public void ClockStepsHideTheBarsAndPlayQueuedAnimations() {
 		Play.Free();
 		GUID.playStorage();
 		Assert.True(GUID.storBar.GetMember("isOpen").GetBool());

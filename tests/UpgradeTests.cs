@@ -1,10 +1,8 @@
 using Xunit;
 
-public class UpgradeTests
-{
+public class UpgradeTests {
 	[Fact]
-	public void CarRaisedALevelUpToItsCap()
-	{
+	public void CarRaisedALevelUpToItsCap() {
 		Play.Free();
 		Car car = CarPark.instance.delivery;
 		Play.Send("openUp " + car.ID);
@@ -25,8 +23,7 @@ public class UpgradeTests
 	}
 
 	[Fact]
-	public void CarShortOfGoodsThroughNaBuyAndItsLevelNeeded()
-	{
+	public void CarShortOfGoodsThroughNaBuyAndItsLevelNeeded() {
 		Play.Free();
 		Play.Send("openUp " + CarPark.instance.hotdog.ID);
 		Assert.True(GUID.alertMenu.GetMember("isOpen").GetBool());
@@ -47,8 +44,7 @@ public class UpgradeTests
 	}
 
 	[Fact]
-	public void StorageGradedAndEachGoodBoughtAlone()
-	{
+	public void StorageGradedAndEachGoodBoughtAlone() {
 		Play.Free();
 		Play.Send("storageGrade true");
 		Assert.Equal(3u, GUID.repairMenu.GetMember("dataProvider").GetArraySize());
@@ -64,8 +60,7 @@ public class UpgradeTests
 	}
 
 	[Fact]
-	public void DecorFinishedBringsTourists()
-	{
+	public void DecorFinishedBringsTourists() {
 		Play.Free();
 		Decor fountain = Play.Find<Decor>("dec_fountain");
 		Play.Send("openUp " + fountain.ID);

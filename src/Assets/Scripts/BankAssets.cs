@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Globalization;
 
-public class GoodBonus
-{
+public class GoodBonus {
 	public string name;
 	public int count;
 }
 
-public class virtualGood
-{
+public class virtualGood {
 	public string tag;
 	public string item;
 	public int count;
@@ -18,19 +16,14 @@ public class virtualGood
 }
 
 // the packs that the bank sells: bank.txt, rubies first, then coins
-public class BankAssets
-{
+public class BankAssets {
 	private static virtualGood[] goods;
 
-	public static virtualGood[] virtualGoods
-	{
-		get
-		{
-			if (goods == null)
-			{
+	public static virtualGood[] virtualGoods {
+		get {
+			if (goods == null) {
 				List<virtualGood> res = new List<virtualGood>();
-				foreach (string[] row in Tables.GetTable("bank").rows)
-				{
+				foreach (string[] row in Tables.GetTable("bank").rows) {
 					virtualGood good = new virtualGood();
 					good.tag = row[0];
 					good.item = row[1];
@@ -50,8 +43,7 @@ public class BankAssets
 		}
 	}
 
-	public static virtualGood getGood(string tag)
-	{
+	public static virtualGood getGood(string tag) {
 		foreach (virtualGood good in virtualGoods)
 			if (good.tag == tag)
 				return good;

@@ -4,20 +4,17 @@ using Scaleform;
 
 // a decoration of the town; an unfinished one is built with goods, and then brings its tourists
 [Serializable]
-public class Decor : EntityBase
-{
+public class Decor : EntityBase {
 	public ItemStack[] toBuild = new ItemStack[0];
 	public int tourBonus;
 	[NonSerialized]
 	public bool ready = true;
 
-	public Decor GetClone()
-	{
+	public Decor GetClone() {
 		return (Decor)MemberwiseClone();
 	}
 
-	public void init(int newID, Value val)
-	{
+	public void init(int newID, Value val) {
 		ID = newID;
 		Visuals = val ?? PlayerEntities.mapRoot.Invoke("CreateEntity", name, ID);
 		Visuals.SetMember("objectID", ID);
@@ -26,16 +23,14 @@ public class Decor : EntityBase
 		needResave = true;
 	}
 
-	public void init(int newID, JSONObject data)
-	{
+	public void init(int newID, JSONObject data) {
 		pos = new Vector2(int.Parse(data.GetField("posX").str) * Entities.cSize, int.Parse(data.GetField("posY").str) * Entities.cSize);
 		ready = !data.HasField("unfinished");
 		init(newID, (Value)null);
 		revert = data.HasField("revert");
 	}
 
-	public JSONObject serialize()
-	{
+	public JSONObject serialize() {
 		if (lastSave != null && !needResave)
 			return lastSave;
 		lastSave = new JSONObject(JSONObject.Type.OBJECT);
@@ -50,16 +45,14 @@ public class Decor : EntityBase
 		return lastSave;
 	}
 
-	public override void OnClick()
-	{
+	public override void OnClick() {
 		if (!ready)
 			GUID.toRepairMenu(this);
 		else
 			base.OnClick();
 	}
 
-	public void finish()
-	{
+	public void finish() {
 		ready = true;
 		needResave = true;
 		Visuals.Invoke("playAnim", "ready", false);
@@ -69,8 +62,7 @@ public class Decor : EntityBase
 	}
 
 	// more walkers in town: they arrive when their flight lands (DropReached -5)
-	public void bringTourists()
-	{
+	public void bringTourists() {
 		Mobs.instance.walkers += tourBonus;
 		PlayerItems.tourHid += tourBonus;
 		new ItemFly("tourist", tourBonus, Visuals, true).goFly(0);

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // the entity prefabs, as the scene's inspector holds them
-public class Entities : MonoBehaviour
-{
+public class Entities : MonoBehaviour {
 	public static Entities instance;
 	public static float cSize = 40f;
 	public static long freeTime = 60;
@@ -11,13 +10,11 @@ public class Entities : MonoBehaviour
 	public EntityBase[] prefabs = new EntityBase[0];
 	private bool iconsDone = false;
 
-	void Awake()
-	{
+	void Awake() {
 		instance = this;
 	}
 
-	public static EntityBase GetEntityPrefab(string name)
-	{
+	public static EntityBase GetEntityPrefab(string name) {
 		foreach (EntityBase prefab in instance.prefabs)
 			if (prefab.name == name)
 				return prefab;
@@ -25,8 +22,7 @@ public class Entities : MonoBehaviour
 	}
 
 	// the entities' icons follow the UI movie's category of buildings
-	public static void initIcons()
-	{
+	public static void initIcons() {
 		if (instance.iconsDone)
 			return;
 		instance.iconsDone = true;
@@ -36,8 +32,7 @@ public class Entities : MonoBehaviour
 	}
 
 	// the goods the player can make now: what the owned farm gives at this level
-	public static List<string> tradeFilter()
-	{
+	public static List<string> tradeFilter() {
 		List<string> res = new List<string>();
 		foreach (Entity ent in PlayerEntities.instance.farmEntities)
 			foreach (EntityState state in ent.states)

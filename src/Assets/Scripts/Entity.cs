@@ -5,8 +5,7 @@ using Scaleform;
 
 // a farm entity: gardenbed, factory or animal, driven by its states
 [Serializable]
-public class Entity : EntityBase
-{
+public class Entity : EntityBase {
 	public List<EntityState> states = new List<EntityState>();
 	public int stackSlotBase = 1;
 	public int StackSlotMax = 1;
@@ -28,25 +27,21 @@ public class Entity : EntityBase
 	[NonSerialized]
 	public bool onHarvest;
 
-	public Entity GetClone()
-	{
+	public Entity GetClone() {
 		Entity res = (Entity)MemberwiseClone();
 		res.jobStack = new List<string>();
 		return res;
 	}
 
-	public EntityState GetStateByName(string stateName)
-	{
+	public EntityState GetStateByName(string stateName) {
 		foreach (EntityState state in states)
 			if (state.name == stateName)
 				return state;
 		return null;
 	}
 
-	private EntityState idleState
-	{
-		get
-		{
+	private EntityState idleState {
+		get {
 			foreach (EntityState state in states)
 				if (state.type == StateType.IDLE)
 					return state;
@@ -55,10 +50,8 @@ public class Entity : EntityBase
 	}
 
 	// a BUSY state whose time is up is READY
-	public StateType status
-	{
-		get
-		{
+	public StateType status {
+		get {
 			if (currentState == null)
 				return StateType.NONE;
 			if (currentState.type == StateType.BUSY && currentTimer <= Clocks.time)
@@ -67,30 +60,24 @@ public class Entity : EntityBase
 		}
 	}
 
-	public override bool timerOn
-	{
+	public override bool timerOn {
 		get { return currentState != null && currentState.type == StateType.BUSY && currentTimer > Clocks.time; }
 	}
 
-	public float percent
-	{
-		get
-		{
+	public float percent {
+		get {
 			if (!timerOn || currentTimer <= startTime)
 				return 100f;
 			return 100f * (Clocks.time - startTime) / (currentTimer - startTime);
 		}
 	}
 
-	public string timeToReady()
-	{
+	public string timeToReady() {
 		return Clocks.secToStr(Mathf.Max(0, currentTimer - Clocks.time));
 	}
 
-	private int boostPrice
-	{
-		get
-		{
+	private int boostPrice {
+		get {
 			long left = currentTimer - Clocks.time;
 			if (left <= Entities.freeTime)
 				return 0;
@@ -98,24 +85,20 @@ public class Entity : EntityBase
 		}
 	}
 
-	public string boostText()
-	{
+	public string boostText() {
 		return boostPrice.ToString();
 	}
 
-	public static float buffFromLevel(int level)
-	{
+	public static float buffFromLevel(int level) {
 		return Mathf.Min(0.5f, 0.02f * level);
 	}
 
-	public void init(int newID, string stateName)
-	{
+	public void init(int newID, string stateName) {
 		ID = newID;
 		currentState = GetStateByName(stateName) ?? idleState;
 		if (stackSlotAvail < stackSlotBase)
 			stackSlotAvail = stackSlotBase;
-		if (Visuals == null)
-		{
+		if (Visuals == null) {
 			Visuals = PlayerEntities.mapRoot.Invoke("CreateEntity", name, ID);
 			EntityBase nest = PlayerEntities.GetByID(nestID, EntityTypes.NEST);
 			if (nest != null)
@@ -125,21 +108,18 @@ public class Entity : EntityBase
 		Visuals.Invoke("playAnim", currentState.name, true);
 	}
 
-	public void init(int newID, JSONObject data)
-	{
+	public void init(int newID, JSONObject data) {
 		pos = new Vector2(int.Parse(data.GetField("posX").str) * Entities.cSize, int.Parse(data.GetField("posY").str) * Entities.cSize);
 		if (data.HasField("slot"))
 			stackSlotAvail = int.Parse(data.GetField("slot").str);
-		if (data.HasField("worker") && Friends.instance.friends.ContainsKey(data.GetField("worker").str))
-		{
+		if (data.HasField("worker") && Friends.instance.friends.ContainsKey(data.GetField("worker").str)) {
 			worker = data.GetField("worker").str;
 			Friends.instance.friends[worker].busy = true;
 		}
 		if (data.HasField("jobs"))
 			jobStack.AddRange(data.GetField("jobs").str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 		init(newID, data.HasField("state") ? data.GetField("state").str : string.Empty);
-		if (data.HasField("time"))
-		{
+		if (data.HasField("time")) {
 			currentTimer = long.Parse(data.GetField("time").str);
 			startTime = currentTimer - currentState.time;
 		}
@@ -147,8 +127,7 @@ public class Entity : EntityBase
 		lastSave = data;
 	}
 
-	public virtual JSONObject serialize()
-	{
+	public virtual JSONObject serialize() {
 		if (lastSave != null && !needResave)
 			return lastSave;
 		JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
@@ -171,13 +150,10 @@ public class Entity : EntityBase
 		return res;
 	}
 
-	public override int bubble
-	{
+	public override int bubble {
 		get { return actualBubble; }
-		set
-		{
-			if (nestID == 0)
-			{
+		set {
+			if (nestID == 0) {
 				base.bubble = value;
 				return;
 			}
@@ -188,8 +164,7 @@ public class Entity : EntityBase
 		}
 	}
 
-	private List<EntityState> busyStates()
-	{
+	private List<EntityState> busyStates() {
 		List<EntityState> res = new List<EntityState>();
 		foreach (EntityState state in states)
 			if (state.type == StateType.BUSY)
@@ -197,18 +172,15 @@ public class Entity : EntityBase
 		return res;
 	}
 
-	public override void OnClick()
-	{
-		if (WhoAmI == EntityTypes.ANIMAL)
-		{
+	public override void OnClick() {
+		if (WhoAmI == EntityTypes.ANIMAL) {
 			PlayerEntities.TapHandler(nestID);
 			return;
 		}
 		MainMC.lastTap = ID;
 		if (!Traning.isActive)
 			CameraMovie.centerOn(Visuals);
-		if (WhoAmI == EntityTypes.FACTORY)
-		{
+		if (WhoAmI == EntityTypes.FACTORY) {
 			if (status == StateType.READY)
 				harvest();
 			openUp();
@@ -221,15 +193,13 @@ public class Entity : EntityBase
 			GUID.toTimerMenu(this);
 	}
 
-	public void openUp()
-	{
+	public void openUp() {
 		GUID.toSeedMenu(busyStates(), this);
 		GUID.toTaskMenu(this);
 	}
 
 	// an item of the seed menu dropped on this entity: a BUSY state starts, the IDLE one harvests
-	public virtual bool action(string stateName)
-	{
+	public virtual bool action(string stateName) {
 		EntityState state = GetStateByName(stateName);
 		if (state == null)
 			return false;
@@ -241,8 +211,7 @@ public class Entity : EntityBase
 		return true;
 	}
 
-	protected void harvest()
-	{
+	protected void harvest() {
 		foreach (DropItem drop in currentState.stateDrop.dropItems)
 			PlayerItems.AddItem(drop.itemType, drop.minCount, Visuals, true);
 		PlayerItems.AddItem("exp", currentState.stateDrop.exp, Visuals, true);
@@ -251,8 +220,7 @@ public class Entity : EntityBase
 		currentTimer = -1;
 		bubble = -1;
 		needResave = true;
-		if (jobStack.Count > 0)
-		{
+		if (jobStack.Count > 0) {
 			string next = jobStack[0];
 			jobStack.RemoveAt(0);
 			start(GetStateByName(next));
@@ -261,8 +229,7 @@ public class Entity : EntityBase
 			Visuals.Invoke("playAnim", currentState.name, true);
 	}
 
-	private void start(EntityState state)
-	{
+	private void start(EntityState state) {
 		float buff = 0f;
 		if (worker != string.Empty && Friends.instance.friends.ContainsKey(worker))
 			buff = buffFromLevel(Friends.instance.friends[worker].level);
@@ -274,8 +241,7 @@ public class Entity : EntityBase
 		Visuals.Invoke("playAnim", state.name, true);
 	}
 
-	public bool setJob(string stateName)
-	{
+	public bool setJob(string stateName) {
 		EntityState state = GetStateByName(stateName);
 		if (state == null || state.type != StateType.BUSY || Player.instance.level < state.PlayerLevel)
 			return false;
@@ -284,21 +250,18 @@ public class Entity : EntityBase
 			return false;
 		List<ItemStack> missing = new List<ItemStack>();
 		List<string> lastSeeds = new List<string>();
-		foreach (ItemStack need in state.requiredItems)
-		{
+		foreach (ItemStack need in state.requiredItems) {
 			int has = PlayerItems.itemCount(need.typeName);
 			if (has < need.count)
 				missing.Add(new ItemStack(need.typeName, need.count - has));
 			else if (has == need.count && Items.GetItemType(need.typeName).category == ItemCategory.SEED)
 				lastSeeds.Add(need.typeName);
 		}
-		if (missing.Count > 0)
-		{
+		if (missing.Count > 0) {
 			GUID.toNAWindow(this, stateName, missing.ToArray());
 			return false;
 		}
-		if (WhoAmI == EntityTypes.FACTORY && lastSeeds.Count > 0 && GUID.seedLock)
-		{
+		if (WhoAmI == EntityTypes.FACTORY && lastSeeds.Count > 0 && GUID.seedLock) {
 			GUID.toLastSeed(lastSeeds, this, stateName);
 			return false;
 		}
@@ -313,30 +276,25 @@ public class Entity : EntityBase
 		return true;
 	}
 
-	public void tryFindGardenBed(StateType type)
-	{
+	public void tryFindGardenBed(StateType type) {
 		findNext(type);
 	}
 
 	// the menu moves to the next entity of this kind in that state, or closes
-	protected void findNext(StateType type)
-	{
-		if (status == type)
-		{
+	protected void findNext(StateType type) {
+		if (status == type) {
 			OnClick();
 			return;
 		}
 		foreach (Entity ent in PlayerEntities.instance.farmEntities)
-			if (ent.WhoAmI == WhoAmI && ent.status == type)
-			{
+			if (ent.WhoAmI == WhoAmI && ent.status == type) {
 				ent.OnClick();
 				return;
 			}
 		GUID.seedMenu.Invoke("close");
 	}
 
-	public override void boost()
-	{
+	public override void boost() {
 		if (!timerOn)
 			return;
 		int price = boostPrice;
@@ -351,21 +309,17 @@ public class Entity : EntityBase
 			GUID.toTaskMenu(this);
 	}
 
-	public override void Update()
-	{
+	public override void Update() {
 		base.Update();
-		if (status == StateType.READY && actualBubble < 0)
-		{
+		if (status == StateType.READY && actualBubble < 0) {
 			bubble = currentState.getIcon();
 			needResave = true;
 		}
-		if (timerOn && GUID.timerMenu.GetMember("isOpen").GetBool() && GUID.timerMenu.GetMember("objectID").GetInt() == ID)
-		{
+		if (timerOn && GUID.timerMenu.GetMember("isOpen").GetBool() && GUID.timerMenu.GetMember("objectID").GetInt() == ID) {
 			GUID.timerMenu.GetMember("txtTimer").SetMember("text", timeToReady());
 			GUID.timerMenu.SetMember("fltTimer", (double)percent);
 		}
-		if (WhoAmI == EntityTypes.ANIMAL && UnityEngine.Random.value < 0.05f)
-		{
+		if (WhoAmI == EntityTypes.ANIMAL && UnityEngine.Random.value < 0.05f) {
 			Petholder nest = PlayerEntities.GetByID(nestID, EntityTypes.NEST) as Petholder;
 			if (nest != null)
 				nest.goWalk(this);
@@ -373,13 +327,11 @@ public class Entity : EntityBase
 	}
 
 	// an animal that walked to its spot shows its state again
-	public void dropViewState()
-	{
+	public void dropViewState() {
 		Visuals.Invoke("playAnim", currentState.name, true);
 	}
 
-	public void setWorker(string friendID)
-	{
+	public void setWorker(string friendID) {
 		foreach (Entity ent in PlayerEntities.instance.farmEntities)
 			if (ent.worker == friendID)
 				ent.removeWorker();
@@ -393,8 +345,7 @@ public class Entity : EntityBase
 		Friends.instance.needResave = true;
 	}
 
-	public void removeWorker()
-	{
+	public void removeWorker() {
 		if (worker != string.Empty && Friends.instance.friends.ContainsKey(worker))
 			Friends.instance.friends[worker].busy = false;
 		worker = string.Empty;

@@ -3,8 +3,7 @@ using UnityEngine;
 using Scaleform;
 
 [Serializable]
-public class EntityBase
-{
+public class EntityBase {
 	public int ID;
 	public string name = string.Empty;
 	public EntityTypes WhoAmI = EntityTypes.NONE;
@@ -21,22 +20,18 @@ public class EntityBase
 	protected int actualBubble = -1;
 	private bool reverted;
 
-	public bool revert
-	{
+	public bool revert {
 		get { return reverted; }
-		set
-		{
+		set {
 			reverted = value;
 			if (Visuals != null)
 				Visuals.SetMember("reverse", value);
 		}
 	}
 
-	public virtual int bubble
-	{
+	public virtual int bubble {
 		get { return actualBubble; }
-		set
-		{
+		set {
 			if (value == actualBubble)
 				return;
 			actualBubble = value;
@@ -45,32 +40,27 @@ public class EntityBase
 		}
 	}
 
-	public virtual bool timerOn
-	{
+	public virtual bool timerOn {
 		get { return false; }
 	}
 
 	// a tap on what has no menu of its own only brings it into view
-	public virtual void OnClick()
-	{
+	public virtual void OnClick() {
 		if (Visuals != null)
 			CameraMovie.centerOn(Visuals);
 	}
 
 	// the game's per-second step
-	public virtual void Update()
-	{
+	public virtual void Update() {
 		if (needResave)
 			PlayerEntities.needResave = true;
 	}
 
-	public virtual void boost()
-	{
+	public virtual void boost() {
 		Debug.Log(name + " has no timer to boost");
 	}
 
-	public void playAnimation(View look)
-	{
+	public void playAnimation(View look) {
 		if (look == null || Visuals == null)
 			return;
 		lastAnim = look.name;
@@ -78,8 +68,7 @@ public class EntityBase
 	}
 
 	// faces the point it walks to
-	public void revCalibrate(Vector2 target)
-	{
+	public void revCalibrate(Vector2 target) {
 		revert = target.x - pos.x > target.y - pos.y;
 	}
 }

@@ -2,23 +2,20 @@ using System;
 using System.Collections.Generic;
 
 [Serializable]
-public class DropItem
-{
+public class DropItem {
 	public string itemType;
 	public int minCount;
 }
 
 [Serializable]
-public class StateDrop
-{
+public class StateDrop {
 	public List<DropItem> dropItems = new List<DropItem>();
 	public int exp;
 }
 
 // one state of a farm entity: a seed planted, a craft, a feeding (BUSY, with its time), or the harvest that ends it (IDLE)
 [Serializable]
-public class EntityState
-{
+public class EntityState {
 	public string name;
 	public StateType type;
 	public int PlayerLevel;
@@ -27,8 +24,7 @@ public class EntityState
 	public ItemStack[] requiredItems = new ItemStack[0];
 	public StateDrop stateDrop = new StateDrop();
 
-	public int getIcon()
-	{
+	public int getIcon() {
 		if (stateDrop.dropItems.Count > 0 && Items.GetItemType(stateDrop.dropItems[0].itemType) != null)
 			return Items.GetItemType(stateDrop.dropItems[0].itemType).iconID;
 		return icon;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
-public class Friend
-{
+public class Friend {
 	public string FBid;
 	public string Name;
 	public string face = string.Empty;
@@ -12,17 +11,14 @@ public class Friend
 }
 
 // the player's friends, kept in the save: those who play work in the factories, the others may be invited
-public class Friends
-{
+public class Friends {
 	public static Friends instance = new Friends();
 	public Dictionary<string, Friend> friends = new Dictionary<string, Friend>();
 	public bool needResave = false;
 
-	public void unSerialize()
-	{
+	public void unSerialize() {
 		friends.Clear();
-		foreach (JSONObject data in Profile.instance.part("friends").list)
-		{
+		foreach (JSONObject data in Profile.instance.part("friends").list) {
 			Friend f = new Friend();
 			f.FBid = data.GetField("id").str;
 			f.Name = data.GetField("name").str;
@@ -34,11 +30,9 @@ public class Friends
 		}
 	}
 
-	public JSONObject serialize()
-	{
+	public JSONObject serialize() {
 		JSONObject res = new JSONObject(JSONObject.Type.ARRAY);
-		foreach (Friend f in friends.Values)
-		{
+		foreach (Friend f in friends.Values) {
 			JSONObject data = new JSONObject(JSONObject.Type.OBJECT);
 			data.AddField("id", f.FBid);
 			data.AddField("name", f.Name);
@@ -52,8 +46,7 @@ public class Friends
 		return res;
 	}
 
-	public List<Friend> realFriends()
-	{
+	public List<Friend> realFriends() {
 		List<Friend> res = new List<Friend>();
 		foreach (Friend f in friends.Values)
 			if (f.plays)
@@ -61,8 +54,7 @@ public class Friends
 		return res;
 	}
 
-	public Friend[] notRealFriends(bool notInvited)
-	{
+	public Friend[] notRealFriends(bool notInvited) {
 		List<Friend> res = new List<Friend>();
 		foreach (Friend f in friends.Values)
 			if (!f.plays && (!notInvited || f.inviteState == friendInviteState.NONE))
@@ -71,24 +63,21 @@ public class Friends
 	}
 
 	// invitations sent and saved are kept as made
-	public void saveDoneHandler()
-	{
+	public void saveDoneHandler() {
 		foreach (Friend f in friends.Values)
 			if (f.inviteState == friendInviteState.SENT)
 				f.inviteState = friendInviteState.INVITED;
 		needResave = false;
 	}
 
-	public static int compByLvl(Friend x, Friend y)
-	{
+	public static int compByLvl(Friend x, Friend y) {
 		if (x.level != y.level)
 			return y.level.CompareTo(x.level);
 		return string.Compare(x.Name, y.Name);
 	}
 
 	// the free ones first, then by level
-	public static int compByWorks(Friend x, Friend y)
-	{
+	public static int compByWorks(Friend x, Friend y) {
 		if (x.busy != y.busy)
 			return x.busy ? 1 : -1;
 		return compByLvl(x, y);

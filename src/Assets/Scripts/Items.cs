@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
-public class ItemType
-{
+public class ItemType {
 	public string name;
 	public ItemCategory category;
 	public int price;
@@ -9,16 +8,13 @@ public class ItemType
 	public int iconID;
 }
 
-public class Items
-{
+public class Items {
 	private static Dictionary<string, ItemType> types;
 
 	// items.txt: name, category, price in coins, icon number within its category
-	private static void load()
-	{
+	private static void load() {
 		types = new Dictionary<string, ItemType>();
-		foreach (string[] row in Tables.GetTable("items").rows)
-		{
+		foreach (string[] row in Tables.GetTable("items").rows) {
 			ItemType t = new ItemType();
 			t.name = row[0];
 			t.category = (ItemCategory)System.Enum.Parse(typeof(ItemCategory), row[1]);
@@ -29,12 +25,10 @@ public class Items
 		}
 	}
 
-	public static void initIcons(int resources, int goods, int instruments)
-	{
+	public static void initIcons(int resources, int goods, int instruments) {
 		if (types == null)
 			load();
-		foreach (ItemType t in types.Values)
-		{
+		foreach (ItemType t in types.Values) {
 			if (t.category == ItemCategory.SEED)
 				t.iconID = resources + t.icon;
 			else if (t.category == ItemCategory.PRODUCT)
@@ -44,8 +38,7 @@ public class Items
 		}
 	}
 
-	public static ItemType GetItemType(string name)
-	{
+	public static ItemType GetItemType(string name) {
 		if (types == null)
 			load();
 		if (name == null || !types.ContainsKey(name))
@@ -53,8 +46,7 @@ public class Items
 		return types[name];
 	}
 
-	public static List<ItemType> GetAll()
-	{
+	public static List<ItemType> GetAll() {
 		if (types == null)
 			load();
 		return new List<ItemType>(types.Values);

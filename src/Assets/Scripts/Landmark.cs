@@ -4,14 +4,12 @@ using UnityEngine;
 using Scaleform;
 
 [Serializable]
-public class FarmBlock
-{
+public class FarmBlock {
 	public Vector2 root;
 }
 
 // the map's land: the town's blocks with their shop slots, the farm's blocks, and what the player owns of them
-public class Landmark : MonoBehaviour
-{
+public class Landmark : MonoBehaviour {
 	public static Landmark instance;
 	public static int townOwned = 1;
 	public static int farmOwned = 0;
@@ -25,39 +23,33 @@ public class Landmark : MonoBehaviour
 	public FarmBlock[] farmBlocks;
 	public int slotsPerBlock = 4;
 
-	void Awake()
-	{
+	void Awake() {
 		instance = this;
 	}
 
-	public static void load(JSONObject save)
-	{
+	public static void load(JSONObject save) {
 		townOwned = save.HasField("town") ? int.Parse(save.GetField("town").str) : 1;
 		farmOwned = save.HasField("farm") ? int.Parse(save.GetField("farm").str) : 0;
 	}
 
-	public static JSONObject serialize()
-	{
+	public static JSONObject serialize() {
 		JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
 		res.AddField("town", townOwned.ToString());
 		res.AddField("farm", farmOwned.ToString());
 		return res;
 	}
 
-	public static bool townBlockOwned(int block)
-	{
+	public static bool townBlockOwned(int block) {
 		if (block == 0 || block == instance.beachRoot || block == instance.blockRoots.Length - 1)
 			return true;
 		return block == 1 ? townOwned >= 1 : block - 1 <= townOwned;
 	}
 
 	// a container for each block, and the empty shop slots of the owned town
-	public static void build()
-	{
+	public static void build() {
 		rootNests.Clear();
 		allBricks.Clear();
-		for (int i = 0; i < instance.blockRoots.Length; i++)
-		{
+		for (int i = 0; i < instance.blockRoots.Length; i++) {
 			Value block = PlayerEntities.mapRoot.Invoke("CreateContainer", "block", i);
 			block.Invoke("moveTo", (int)instance.blockRoots[i].x, (int)instance.blockRoots[i].y, 0);
 			rootNests.Add(block);
@@ -65,14 +57,11 @@ public class Landmark : MonoBehaviour
 		openSlots();
 	}
 
-	public static void openSlots()
-	{
-		for (int i = 1; i < instance.blockRoots.Length - 1; i++)
-		{
+	public static void openSlots() {
+		for (int i = 1; i < instance.blockRoots.Length - 1; i++) {
 			if (i == instance.beachRoot || !townBlockOwned(i))
 				continue;
-			for (int n = 0; n < instance.slotsPerBlock; n++)
-			{
+			for (int n = 0; n < instance.slotsPerBlock; n++) {
 				Vector2 slot = new Vector2(i, n);
 				if (allBricks.ContainsKey(slot))
 					continue;
@@ -82,8 +71,7 @@ public class Landmark : MonoBehaviour
 		}
 	}
 
-	public static void slotBind(Value clip, Vector2 slot)
-	{
+	public static void slotBind(Value clip, Vector2 slot) {
 		if (slot.x < 0 || slot.x >= rootNests.Count)
 			return;
 		rootNests[(int)slot.x].Invoke("addIsoChild", clip);
@@ -91,17 +79,14 @@ public class Landmark : MonoBehaviour
 		clip.SetMember("y", (int)(slot.y / 2) * 4 * (int)Entities.cSize);
 	}
 
-	public static int getThashLimit()
-	{
+	public static int getThashLimit() {
 		return 2 + townOwned;
 	}
 
 	// trash left by the tourists, on a road of the owned town
-	public static void spawnGarbage(int count)
-	{
+	public static void spawnGarbage(int count) {
 		Plant prefab = (Plant)Entities.GetEntityPrefab("tr_trash");
-		for (int i = 0; i < count; i++)
-		{
+		for (int i = 0; i < count; i++) {
 			int block;
 			do
 				block = UnityEngine.Random.Range(0, instance.blockRoots.Length - 1);

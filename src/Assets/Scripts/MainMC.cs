@@ -3,8 +3,7 @@ using UnityEngine;
 using Scaleform;
 
 // the map movie (Buildings.swf): its view, and the events that it sends back
-public class MainMC : Movie
-{
+public class MainMC : Movie {
 	public static MainMC instance = null;
 	public static Value theMovie = null;
 	public static bool ready = false;
@@ -17,22 +16,19 @@ public class MainMC : Movie
 	public Vector2 bottomRightBound = new Vector2(-2400f, -1600f);
 
 	public MainMC(CameraMovie parent, SFManager sfmgr, SFMovieCreationParams cp)
-		: base(sfmgr, cp)
-	{
+		: base(sfmgr, cp) {
 		this.parent = parent;
 		this.SFMgr = sfmgr;
 		instance = this;
 	}
 
-	public void OnRegisterSWFCallback(Value movieRef)
-	{
+	public void OnRegisterSWFCallback(Value movieRef) {
 		theMovie = movieRef;
 		tryInit();
 	}
 
 	// once both movies are up, the game starts
-	public static void tryInit()
-	{
+	public static void tryInit() {
 		if (ready || theMovie == null || InterfaceMC.theMovie == null)
 			return;
 		JSONObject cars = Profile.instance.part("cars");
@@ -51,35 +47,29 @@ public class MainMC : Movie
 		Game.instance.killLoader();
 	}
 
-	public static bool checkObject(Value clip)
-	{
+	public static bool checkObject(Value clip) {
 		return clip != null && !clip.IsNull() && !clip.IsUndefined();
 	}
 
-	public Vector2 GetViewPortOffset()
-	{
+	public Vector2 GetViewPortOffset() {
 		return offset;
 	}
 
-	public void MoveViewPort(int x, int y)
-	{
+	public void MoveViewPort(int x, int y) {
 		offset = new Vector2(-x, -y);
 		theMovie.Invoke("MoveViewPort", x, y);
 	}
 
-	public void PanViewPort(int dx, int dy)
-	{
+	public void PanViewPort(int dx, int dy) {
 		MoveViewPort((int)-offset.x + dx, (int)-offset.y + dy);
 	}
 
-	public void SetZoom(float zoom)
-	{
+	public void SetZoom(float zoom) {
 		theMovie.Invoke("SetZoom", Math.Round(zoom, 3));
 	}
 
 	// the map's drop of an item dragged from a menu onto the entity under it
-	public void ItemDrop(int objectID)
-	{
+	public void ItemDrop(int objectID) {
 		EntityBase target = PlayerEntities.GetByID(objectID);
 		PlayerEntities.mapRoot.Invoke("stopItemDrag");
 		if (target == null)
@@ -93,18 +83,15 @@ public class MainMC : Movie
 	private string placing = string.Empty;
 
 	// where the dragged building may stand: an animal in a nest of its kind with room, a shop in a free slot
-	public void getNests(string entName, double length, double width)
-	{
+	public void getNests(string entName, double length, double width) {
 		placing = entName;
 		Petholder nest = freeNest(entName, false);
 		if (nest != null)
 			nest.Visuals.Invoke("highlight", true);
 	}
 
-	public static Petholder freeNest(string petName, bool expandable)
-	{
-		foreach (EntityBase ent in PlayerEntities.instance.buildings)
-		{
+	public static Petholder freeNest(string petName, bool expandable) {
+		foreach (EntityBase ent in PlayerEntities.instance.buildings) {
 			Petholder nest = ent as Petholder;
 			if (nest != null && nest.myPetName == petName &&
 				nest.petsInside.Count < (expandable ? nest.StackSlotMax : nest.stackSlotAvail))
@@ -113,8 +100,7 @@ public class MainMC : Movie
 		return null;
 	}
 
-	public static Vector2 freeSlot()
-	{
+	public static Vector2 freeSlot() {
 		foreach (Vector2 slot in Landmark.allBricks.Keys)
 			if (PlayerEntities.getByActualSlot(slot) == null)
 				return slot;
@@ -122,15 +108,13 @@ public class MainMC : Movie
 	}
 
 	// marks the spot under the dragged building free or taken
-	public bool TryPlace(double x, double y)
-	{
+	public bool TryPlace(double x, double y) {
 		bool free;
 		if (placing.StartsWith("an_"))
 			free = true;
 		else if (placing.StartsWith("sh_"))
 			free = freeSlot().x >= 0;
-		else
-		{
+		else {
 			free = true;
 			foreach (Entity ent in PlayerEntities.instance.farmEntities)
 				if (ent.WhoAmI != EntityTypes.ANIMAL && Vector2.Distance(ent.pos, new Vector2((float)x, (float)y)) < 2 * Entities.cSize)
@@ -145,8 +129,7 @@ public class MainMC : Movie
 	}
 
 	// the map's drop of a building dragged from the shop, at a spot of the map
-	public void DragDrop(int x, int y)
-	{
+	public void DragDrop(int x, int y) {
 		if (Shop.goodGrab == null)
 			return;
 		Value clip = Shop.goodGrab;
@@ -158,8 +141,7 @@ public class MainMC : Movie
 	}
 
 	// a tap on the port: its bubble calls in the waiting ship, else its window opens
-	public void PortTap()
-	{
+	public void PortTap() {
 		if (Harbor.phase == 3 && !Traning.isActive)
 			Harbor.instance.sendShip();
 		else
@@ -167,8 +149,7 @@ public class MainMC : Movie
 	}
 
 	// a tap on a sale sign: the town's or the farm's
-	public void SaleTap(bool town)
-	{
+	public void SaleTap(bool town) {
 		GUID.toTerr(town);
 	}
 }

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-public class Onliner
-{
-	public static bool isOnline
-	{
+public class Onliner {
+	public static bool isOnline {
 		get { return Application.internetReachability != NetworkReachability.NotReachable; }
 	}
 }

@@ -4,27 +4,23 @@ using UnityEngine;
 
 // a tree (or the trash): grows its fruit maxDrops times, then only its tool cuts it down
 [Serializable]
-public class Plant : Entity
-{
+public class Plant : Entity {
 	public string fruitName = string.Empty;
 	public string myTool = "axe";
 	public int maxDrops = 3;
 	[NonSerialized]
 	public int terrID = 0;
 
-	public new Plant GetClone()
-	{
+	public new Plant GetClone() {
 		return (Plant)base.GetClone();
 	}
 
-	public void init(int newID, float x, float y)
-	{
+	public void init(int newID, float x, float y) {
 		pos = new Vector2(x * Entities.cSize, y * Entities.cSize);
 		init(newID, string.Empty);
 	}
 
-	public override JSONObject serialize()
-	{
+	public override JSONObject serialize() {
 		bool changed = needResave || lastSave == null;
 		JSONObject res = base.serialize();
 		if (changed)
@@ -32,13 +28,11 @@ public class Plant : Entity
 		return res;
 	}
 
-	private EntityState cutState
-	{
+	private EntityState cutState {
 		get { return GetStateByName("cut_" + myTool); }
 	}
 
-	public override void OnClick()
-	{
+	public override void OnClick() {
 		MainMC.lastTap = ID;
 		if (!Traning.isActive)
 			CameraMovie.centerOn(Visuals);
@@ -50,14 +44,11 @@ public class Plant : Entity
 			base.OnClick();
 	}
 
-	public override bool action(string stateName)
-	{
-		if (stateName.StartsWith("cut_"))
-		{
+	public override bool action(string stateName) {
+		if (stateName.StartsWith("cut_")) {
 			if (maxDrops != 0 || stateName != cutState.name)
 				return false;
-			if (!PlayerItems.RemoveItem(myTool, 1, Visuals))
-			{
+			if (!PlayerItems.RemoveItem(myTool, 1, Visuals)) {
 				GUID.toNAWindow(this);
 				return false;
 			}
@@ -71,8 +62,7 @@ public class Plant : Entity
 		}
 		if (!base.action(stateName))
 			return false;
-		if (GetStateByName(stateName).type == StateType.IDLE && maxDrops > 0)
-		{
+		if (GetStateByName(stateName).type == StateType.IDLE && maxDrops > 0) {
 			maxDrops--;
 			if (maxDrops > 0)
 				setJob(firstBusy);
@@ -80,10 +70,8 @@ public class Plant : Entity
 		return true;
 	}
 
-	public string firstBusy
-	{
-		get
-		{
+	public string firstBusy {
+		get {
 			foreach (EntityState state in states)
 				if (state.type == StateType.BUSY)
 					return state.name;
@@ -91,8 +79,7 @@ public class Plant : Entity
 		}
 	}
 
-	public void tryFindPlant(StateType type)
-	{
+	public void tryFindPlant(StateType type) {
 		findNext(type);
 	}
 }

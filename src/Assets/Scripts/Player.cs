@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public class Player
-{
+public class Player {
 	public static Player instance = new Player();
 	public static int BonusDayNum = 0;
 	public static long lastDay = 0;
@@ -17,8 +16,7 @@ public class Player
 		new ItemStack("coin", 50), new ItemStack("coin", 100), new ItemStack("coin", 150), new ItemStack("ruby", 1),
 		new ItemStack("coin", 250), new ItemStack("coin", 300), new ItemStack("ruby", 3) };
 
-	public static void Unserialize()
-	{
+	public static void Unserialize() {
 		instance = new Player();
 		JSONObject save = Profile.instance.part("player");
 		instance.level = int.Parse(save.GetField("level", new JSONObject("\"1\"")).str);
@@ -35,8 +33,7 @@ public class Player
 			Hotel.instance.hotelLevel = int.Parse(save.GetField("hotel").str);
 	}
 
-	public static JSONObject serialize()
-	{
+	public static JSONObject serialize() {
 		JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
 		res.AddField("level", instance.level.ToString());
 		res.AddField("lang", Language.curLang);
@@ -55,8 +52,7 @@ public class Player
 	}
 
 	// raises the level while the counted exp reaches the next one; true when the exp bar is to be redrawn
-	public static bool checkLevel()
-	{
+	public static bool checkLevel() {
 		PlayerLevel[] levels = PlayerLevels.instance.levels;
 		int exp = PlayerItems.itemCount("exp") - PlayerItems.expHid;
 		if (instance.level + 1 >= levels.Length || exp < levels[instance.level + 1].exp)
@@ -69,8 +65,7 @@ public class Player
 			PlayerItems.AddItem(bonus.typeName, bonus.count, null, true);
 
 		Dictionary<string, int> newBuilds = new Dictionary<string, int>();
-		foreach (string type in ShopTable.getNames())
-		{
+		foreach (string type in ShopTable.getNames()) {
 			if (ShopTable.getMinLevel(type) == instance.level)
 				newBuilds[type] = 0;
 		}
@@ -88,8 +83,7 @@ public class Player
 	}
 
 	// a new calendar day: the next day of the row, or the row again when a day was missed
-	public static void checkNewDay()
-	{
+	public static void checkNewDay() {
 		long today = DateTime.Now.Ticks / TimeSpan.TicksPerDay;
 		if (today == lastDay)
 			return;
@@ -104,8 +98,7 @@ public class Player
 		GUID.toBonus();
 	}
 
-	public void doRate()
-	{
+	public void doRate() {
 		needLike = false;
 		tryLike = false;
 		needResave = true;

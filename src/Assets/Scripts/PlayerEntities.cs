@@ -4,8 +4,7 @@ using UnityEngine;
 using Scaleform;
 
 // everything the player has on the map, built from the save
-public class PlayerEntities
-{
+public class PlayerEntities {
 	public static PlayerEntities instance = new PlayerEntities();
 	public static Value mapRoot, cityRoot, hotelBlock, mapView;
 	public static Value[] premade;
@@ -21,13 +20,11 @@ public class PlayerEntities
 	public List<TownShop> tradeEntities = new List<TownShop>();
 	public List<EntityBase> wildEntities = new List<EntityBase>();
 
-	public static int assignID
-	{
+	public static int assignID {
 		get { return ++lastID; }
 	}
 
-	public static void Unserialize()
-	{
+	public static void Unserialize() {
 		loadInProgress = true;
 		instance = new PlayerEntities();
 		lastID = 10;
@@ -58,31 +55,26 @@ public class PlayerEntities
 		loadInProgress = false;
 	}
 
-	private static EntityBase load(JSONObject data)
-	{
+	private static EntityBase load(JSONObject data) {
 		EntityBase prefab = Entities.GetEntityPrefab(data.GetField("asset").str);
-		if (prefab == null)
-		{
+		if (prefab == null) {
 			Debug.LogError("No prefab for " + data.GetField("asset").str);
 			return null;
 		}
 		int newID = assignID;
-		if (prefab is Petholder)
-		{
+		if (prefab is Petholder) {
 			Petholder nest = ((Petholder)prefab).GetClone();
 			instance.buildings.Add(nest);
 			nest.init(newID, data);
 			return nest;
 		}
-		if (prefab is TownShop)
-		{
+		if (prefab is TownShop) {
 			TownShop shop = ((TownShop)prefab).GetClone();
 			instance.tradeEntities.Add(shop);
 			shop.init(newID, data);
 			return shop;
 		}
-		if (prefab is Decor)
-		{
+		if (prefab is Decor) {
 			Decor dec = ((Decor)prefab).GetClone();
 			instance.buildings.Add(dec);
 			dec.init(newID, data);
@@ -101,8 +93,7 @@ public class PlayerEntities
 		return ent;
 	}
 
-	public static JSONObject serialize()
-	{
+	public static JSONObject serialize() {
 		JSONObject res = new JSONObject(JSONObject.Type.ARRAY);
 		foreach (Entity ent in instance.farmEntities)
 			if (ent.WhoAmI != EntityTypes.ANIMAL)
@@ -117,8 +108,7 @@ public class PlayerEntities
 		return res;
 	}
 
-	private static IEnumerable<EntityBase> all()
-	{
+	private static IEnumerable<EntityBase> all() {
 		foreach (Entity ent in instance.farmEntities)
 			yield return ent;
 		foreach (EntityBase ent in instance.buildings)
@@ -129,16 +119,13 @@ public class PlayerEntities
 			yield return ent;
 	}
 
-	private static void step()
-	{
+	private static void step() {
 		foreach (EntityBase ent in new List<EntityBase>(all()))
 			ent.Update();
 	}
 
-	public static EntityBase GetByID(int ID, EntityTypes type = EntityTypes.NONE)
-	{
-		if (CarPark.carIDs.ContainsKey(ID))
-		{
+	public static EntityBase GetByID(int ID, EntityTypes type = EntityTypes.NONE) {
+		if (CarPark.carIDs.ContainsKey(ID)) {
 			Car car = CarPark.carIDs[ID];
 			return type == EntityTypes.SHOP && car.asShop != null ? (EntityBase)car.asShop : car;
 		}
@@ -148,31 +135,27 @@ public class PlayerEntities
 		return Mobs.getMob(ID);
 	}
 
-	public static void TapHandler(int ID)
-	{
+	public static void TapHandler(int ID) {
 		EntityBase ent = GetByID(ID);
 		if (ent != null)
 			ent.OnClick();
 	}
 
-	public static TownShop getByActualSlot(Vector2 slot)
-	{
+	public static TownShop getByActualSlot(Vector2 slot) {
 		foreach (TownShop shop in instance.tradeEntities)
 			if (!shop.isCar && shop.mySlot == slot)
 				return shop;
 		return null;
 	}
 
-	public static Dictionary<string, int> getEntityCount()
-	{
+	public static Dictionary<string, int> getEntityCount() {
 		Dictionary<string, int> res = new Dictionary<string, int>();
 		foreach (EntityBase ent in all())
 			res[ent.name] = (res.ContainsKey(ent.name) ? res[ent.name] : 0) + 1;
 		return res;
 	}
 
-	public static int getSingleCount(string name)
-	{
+	public static int getSingleCount(string name) {
 		int res = 0;
 		foreach (EntityBase ent in all())
 			if (ent.name == name)
@@ -180,8 +163,7 @@ public class PlayerEntities
 		return res;
 	}
 
-	public static Value getSingleClip(string name, int notID)
-	{
+	public static Value getSingleClip(string name, int notID) {
 		foreach (EntityBase ent in all())
 			if (ent.name == name && ent.ID != notID)
 				return ent.Visuals;
@@ -189,8 +171,7 @@ public class PlayerEntities
 	}
 
 	// the goods that the owned farm needs and does not make
-	public static void recountProduced()
-	{
+	public static void recountProduced() {
 		List<string> made = Entities.tradeFilter();
 		notProduced.Clear();
 		foreach (Entity ent in instance.farmEntities)
@@ -200,8 +181,7 @@ public class PlayerEntities
 						notProduced.Add(need.typeName);
 	}
 
-	public static void remove(EntityBase ent)
-	{
+	public static void remove(EntityBase ent) {
 		mapRoot.Invoke("DestroyEntity", ent.Visuals);
 		instance.farmEntities.Remove(ent as Entity);
 		instance.wildEntities.Remove(ent);
@@ -209,14 +189,12 @@ public class PlayerEntities
 	}
 
 	// a drag on the map lets go of what it held
-	public static void unGrab()
-	{
+	public static void unGrab() {
 		mapRoot.Invoke("stopDrag");
 	}
 
 	// a building from the shop, dropped on the map: paid for, placed and saved
-	public static void tryEntityBuy(string name, Value clip)
-	{
+	public static void tryEntityBuy(string name, Value clip) {
 		EntityBase prefab = Entities.GetEntityPrefab(name);
 		Dictionary<string, ShopType> types = ShopTable.getTypes(getEntityCount());
 		Vector2 at = new Vector2((float)clip.GetMember("x").GetNumber(), (float)clip.GetMember("y").GetNumber());
@@ -224,13 +202,11 @@ public class PlayerEntities
 			at = GUID.NAplace;
 		Petholder nest = prefab.WhoAmI == EntityTypes.ANIMAL ? MainMC.freeNest(name, false) : null;
 		if (prefab == null || !types.ContainsKey(name) || types[name].disabled != disableType.ENABLED
-			|| !MainMC.instance.TryPlace(at.x, at.y))
-		{
+			|| !MainMC.instance.TryPlace(at.x, at.y)) {
 			mapRoot.Invoke("DestroyEntity", clip);
 			return;
 		}
-		if (prefab.WhoAmI == EntityTypes.ANIMAL && nest == null)
-		{
+		if (prefab.WhoAmI == EntityTypes.ANIMAL && nest == null) {
 			mapRoot.Invoke("DestroyEntity", clip);
 			nest = MainMC.freeNest(name, true);
 			if (nest != null)
@@ -239,8 +215,7 @@ public class PlayerEntities
 		}
 		int price = ShopTable.getPrice(name);
 		bool paid = price >= 0 ? PlayerItems.RemoveItem("coin", price, clip, "silent") : PlayerItems.RemoveItem("ruby", -price, clip, "Entity purchase");
-		if (!paid)
-		{
+		if (!paid) {
 			mapRoot.Invoke("DestroyEntity", clip);
 			if (price >= 0)
 				GUID.toNAWindow(prefab, (int)at.x, (int)at.y);
@@ -252,23 +227,20 @@ public class PlayerEntities
 		clip.SetMember("y", (int)at.y);
 		clip.Invoke("moveTo", (int)at.x, (int)at.y, 0);
 		EntityBase res;
-		if (prefab is Petholder)
-		{
+		if (prefab is Petholder) {
 			Petholder newNest = ((Petholder)prefab).GetClone();
 			instance.buildings.Add(newNest);
 			newNest.init(assignID, clip);
 			res = newNest;
 		}
-		else if (prefab is TownShop)
-		{
+		else if (prefab is TownShop) {
 			TownShop shop = ((TownShop)prefab).GetClone();
 			shop.mySlot = MainMC.freeSlot();
 			instance.tradeEntities.Add(shop);
 			shop.init(assignID, clip);
 			res = shop;
 		}
-		else if (prefab is Decor)
-		{
+		else if (prefab is Decor) {
 			Decor dec = ((Decor)prefab).GetClone();
 			dec.pos = at;
 			instance.buildings.Add(dec);
@@ -277,8 +249,7 @@ public class PlayerEntities
 				dec.bringTourists();
 			res = dec;
 		}
-		else
-		{
+		else {
 			Entity ent = ((Entity)prefab).GetClone();
 			ent.ID = assignID;
 			ent.pos = at;

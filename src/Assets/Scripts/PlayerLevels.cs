@@ -1,21 +1,17 @@
 using System;
 
 [Serializable]
-public class PlayerLevel
-{
+public class PlayerLevel {
 	public int exp;
 	public ItemStack[] Bonus;
 }
 
-public class PlayerLevels
-{
+public class PlayerLevels {
 	private static PlayerLevels loaded;
 	public PlayerLevel[] levels;
 
-	public static PlayerLevels instance
-	{
-		get
-		{
+	public static PlayerLevels instance {
+		get {
 			if (loaded == null)
 				loaded = new PlayerLevels();
 			return loaded;
@@ -23,8 +19,7 @@ public class PlayerLevels
 	}
 
 	// levels.txt: level, exp that reaches it, rubies it pays
-	public PlayerLevels()
-	{
+	public PlayerLevels() {
 		var rows = Tables.GetTable("levels").rows;
 		levels = new PlayerLevel[rows.Count + 1];
 		levels[0] = new PlayerLevel { exp = 0, Bonus = new ItemStack[] { new ItemStack("ruby", 0) } };
@@ -33,21 +28,18 @@ public class PlayerLevels
 				Bonus = new ItemStack[] { new ItemStack("ruby", int.Parse(row[2])) } };
 	}
 
-	private static int shownExp
-	{
+	private static int shownExp {
 		get { return PlayerItems.itemCount("exp") - PlayerItems.expHid; }
 	}
 
-	public static string getLabel()
-	{
+	public static string getLabel() {
 		int lvl = Player.instance.level;
 		if (lvl + 1 >= instance.levels.Length)
 			return shownExp.ToString();
 		return shownExp.ToString() + "/" + instance.levels[lvl + 1].exp.ToString();
 	}
 
-	public static float getProgress()
-	{
+	public static float getProgress() {
 		int lvl = Player.instance.level;
 		if (lvl + 1 >= instance.levels.Length)
 			return 100f;

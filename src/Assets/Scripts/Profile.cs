@@ -3,8 +3,7 @@ using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-public class Profile
-{
+public class Profile {
 	public static Profile instance;
 	public static bool loaded = false;
 	public static float gameVersion;
@@ -14,8 +13,7 @@ public class Profile
 	private string path;
 
 	// reads the save of this name from the save folder; a new player starts from data/newgame.json
-	public static void Load(string name)
-	{
+	public static void Load(string name) {
 		instance = new Profile();
 		instance.path = Path.Combine(Application.persistentDataPath, name + ".json");
 		string file = File.Exists(instance.path) ? instance.path : Path.Combine(Tables.folder, "newgame.json");
@@ -26,13 +24,11 @@ public class Profile
 		Language.doLoad(player.HasField("lang") ? player.GetField("lang").str : Language.curLang);
 	}
 
-	public JSONObject part(string name)
-	{
+	public JSONObject part(string name) {
 		return data.GetField(name, new JSONObject(JSONObject.Type.OBJECT));
 	}
 
-	public void SaveNow(bool force, bool full)
-	{
+	public void SaveNow(bool force, bool full) {
 		if (!loaded || (!force && !Player.needResave && !PlayerEntities.needResave))
 			return;
 		JSONObject save = new JSONObject(JSONObject.Type.OBJECT);

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class ShopType
-{
+public class ShopType {
 	public string name;
 	public pageIDs page;
 	public int price;
@@ -14,40 +13,34 @@ public class ShopType
 	public Dictionary<string, Vector2> myConditions = new Dictionary<string, Vector2>();
 }
 
-public class ShopTable
-{
+public class ShopTable {
 	private static List<string[]> rows;
 
 	// shop.txt: name, page, price (coins; negative for rubies), level, the building needed first (- for none), how many may stand
-	public static void Load()
-	{
+	public static void Load() {
 		rows = Tables.GetTable("shop").rows;
 	}
 
-	private static string[] row(string name)
-	{
+	private static string[] row(string name) {
 		foreach (string[] r in rows)
 			if (r[0] == name)
 				return r;
 		return null;
 	}
 
-	public static List<string> getNames()
-	{
+	public static List<string> getNames() {
 		List<string> res = new List<string>();
 		foreach (string[] r in rows)
 			res.Add(r[0]);
 		return res;
 	}
 
-	public static int getMinLevel(string name)
-	{
+	public static int getMinLevel(string name) {
 		string[] r = row(name);
 		return r == null ? 0 : int.Parse(r[3]);
 	}
 
-	public static int getPrice(string name)
-	{
+	public static int getPrice(string name) {
 		string[] r = row(name);
 		if (r == null)
 			return 0;
@@ -56,11 +49,9 @@ public class ShopTable
 		return Mathf.RoundToInt(price * (1 + 0.5f * owned));
 	}
 
-	public static Dictionary<string, ShopType> getTypes(Dictionary<string, int> counts)
-	{
+	public static Dictionary<string, ShopType> getTypes(Dictionary<string, int> counts) {
 		Dictionary<string, ShopType> res = new Dictionary<string, ShopType>();
-		foreach (string[] r in rows)
-		{
+		foreach (string[] r in rows) {
 			ShopType t = new ShopType();
 			t.name = r[0];
 			t.page = (pageIDs)System.Enum.Parse(typeof(pageIDs), r[1]);

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // a tourist: comes out of the hotel, walks the town's roads, asks for a good, and goes back when fed
-public class SingleMob : EntityBase
-{
+public class SingleMob : EntityBase {
 	public int animTick;
 	public Vector2 curPos;
 	public long dropTime;
@@ -14,13 +13,11 @@ public class SingleMob : EntityBase
 	public bool tradeReady;
 	private bool asked;
 
-	private static Vector2 hotelRoot
-	{
+	private static Vector2 hotelRoot {
 		get { return Landmark.instance.blockRoots[Landmark.instance.blockRoots.Length - 1]; }
 	}
 
-	public SingleMob(bool host, string face)
-	{
+	public SingleMob(bool host, string face) {
 		ID = PlayerEntities.assignID;
 		WhoAmI = EntityTypes.MOB;
 		name = host ? Mobs.instance.hostName : (face != string.Empty ? face : Mobs.getRandomFace(Mobs.names, false));
@@ -36,18 +33,15 @@ public class SingleMob : EntityBase
 	}
 
 	// on to a neighbouring crossroad of its block; once fed, back into the hotel
-	public void backOnTrail()
-	{
+	public void backOnTrail() {
 		List<Vector2> trail = new List<Vector2>();
-		if (asked && goodNeeded == string.Empty)
-		{
+		if (asked && goodNeeded == string.Empty) {
 			goodNeeded = "death";
 			trail.Add(Trailer.getCrossroad(0, 1, moverType.mob));
 			trail.Add(new Vector2(-999, -999));
 			trail.Add(Mobs.instance.hotelEnter - hotelRoot);
 		}
-		else
-		{
+		else {
 			asked = false;
 			goodNeeded = string.Empty;
 			Vector2 here = Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob);
@@ -67,18 +61,15 @@ public class SingleMob : EntityBase
 		MovementHandler.movers.Add(new SingleMover(this, trail));
 	}
 
-	public void Reached()
-	{
-		if (goodNeeded == "death")
-		{
+	public void Reached() {
+		if (goodNeeded == "death") {
 			PlayerEntities.mapRoot.Invoke("DestroyEntity", Visuals);
 			Mobs.instance.mobList.Remove(this);
 			if (Mobs.names.ContainsKey(name))
 				Mobs.names[name]--;
 			return;
 		}
-		if (nested)
-		{
+		if (nested) {
 			// out of the shop after its time there
 			SingleMover leave = new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
 				Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob) });
@@ -88,16 +79,14 @@ public class SingleMob : EntityBase
 			return;
 		}
 		TownShop shop = PlayerEntities.getByActualSlot(curPos);
-		if (shop != null && shop.canEnter(name))
-		{
+		if (shop != null && shop.canEnter(name)) {
 			myShop = shop.ID;
 			Visuals.Invoke("playAnim", "moveLeft", true);
 			MovementHandler.movers.Add(new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
 				shop.tables[Random.Range(0, shop.tables.Count)] * Entities.cSize }));
 			return;
 		}
-		if (!asked && Mobs.askers.Count < 3 && Random.value < 0.5f && !Traning.isActive)
-		{
+		if (!asked && Mobs.askers.Count < 3 && Random.value < 0.5f && !Traning.isActive) {
 			asked = true;
 			goodNeeded = Mobs.getRandomGood(null);
 			tradeReady = true;

@@ -1,14 +1,12 @@
 using UnityEngine;
 
 // the phone's sound: plays only what the settings allow
-public class SoundControl
-{
+public class SoundControl {
 	public static bool soundOn = true;
 	public static bool musicOn = true;
 	private static AudioSource speaker = new AudioSource();
 
-	public static void PlaySound(string soundName, bool isSound = true)
-	{
+	public static void PlaySound(string soundName, bool isSound = true) {
 		if (isSound ? soundOn : musicOn)
 			speaker.PlayOneShot(new AudioClip(soundName));
 	}

@@ -2,24 +2,20 @@ using System;
 using System.Collections.Generic;
 using Scaleform;
 
-public enum QuestSource
-{
+public enum QuestSource {
 	Story,
 	System
 }
 
-public class QuestRequest
-{
+public class QuestRequest {
 	public QuestType type;
 	public string name;
 	public string target = string.Empty;
 	public int count;
 	public int progress;
 
-	public int getIcon()
-	{
-		if (type == QuestType.Entity || type == QuestType.TownState)
-		{
+	public int getIcon() {
+		if (type == QuestType.Entity || type == QuestType.TownState) {
 			EntityBase prefab = Entities.GetEntityPrefab(name);
 			return prefab == null ? 0 : prefab.iconID;
 		}
@@ -28,8 +24,7 @@ public class QuestRequest
 	}
 }
 
-public class StoryQuest
-{
+public class StoryQuest {
 	public string name;
 	public QuestSource madeBy;
 	public int reward;
@@ -37,8 +32,7 @@ public class StoryQuest
 	public long timer;
 	public List<QuestRequest> request = new List<QuestRequest>();
 
-	public bool checkDone()
-	{
+	public bool checkDone() {
 		foreach (QuestRequest req in request)
 			if (req.progress < req.count)
 				return false;
@@ -47,32 +41,28 @@ public class StoryQuest
 }
 
 // the open quests, from quests.txt (name, source, reward, exp, seconds to do it, requests TYPE:NAME:TARGET:COUNT;…)
-public class StoryList
-{
+public class StoryList {
 	public static Value Visuals;
 	public static List<StoryQuest> quests = new List<StoryQuest>();
 	public static List<string> done = new List<string>();
 	public static StoryQuest shown;
 	public static int openMax = 3;
 
-	private static string[] row(string name)
-	{
+	private static string[] row(string name) {
 		foreach (string[] r in Tables.GetTable("quests").rows)
 			if (r[0] == name)
 				return r;
 		return null;
 	}
 
-	private static StoryQuest make(string[] r)
-	{
+	private static StoryQuest make(string[] r) {
 		StoryQuest q = new StoryQuest();
 		q.name = r[0];
 		q.madeBy = (QuestSource)Enum.Parse(typeof(QuestSource), r[1]);
 		q.reward = int.Parse(r[2]);
 		q.exp = int.Parse(r[3]);
 		q.timer = Clocks.time + long.Parse(r[4]);
-		foreach (string part in r[5].Split(';'))
-		{
+		foreach (string part in r[5].Split(';')) {
 			string[] f = part.Split(':');
 			q.request.Add(new QuestRequest { type = (QuestType)Enum.Parse(typeof(QuestType), f[0]), name = f[1],
 				target = f[2], count = int.Parse(f[3]) });
@@ -80,8 +70,7 @@ public class StoryList
 		return q;
 	}
 
-	public static void Unserialize()
-	{
+	public static void Unserialize() {
 		quests.Clear();
 		done.Clear();
 		shown = null;
@@ -89,8 +78,7 @@ public class StoryList
 		if (save.HasField("done"))
 			done.AddRange(save.GetField("done").str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 		if (save.HasField("open"))
-			foreach (JSONObject data in save.GetField("open").list)
-			{
+			foreach (JSONObject data in save.GetField("open").list) {
 				string[] r = row(data.GetField("name").str);
 				if (r == null)
 					continue;
@@ -104,13 +92,11 @@ public class StoryList
 		refill();
 	}
 
-	public static JSONObject serialize()
-	{
+	public static JSONObject serialize() {
 		JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
 		res.AddField("done", string.Join(",", done));
 		JSONObject open = new JSONObject(JSONObject.Type.ARRAY);
-		foreach (StoryQuest q in quests)
-		{
+		foreach (StoryQuest q in quests) {
 			JSONObject data = new JSONObject(JSONObject.Type.OBJECT);
 			data.AddField("name", q.name);
 			data.AddField("timer", q.timer.ToString());
@@ -121,10 +107,8 @@ public class StoryList
 		return res;
 	}
 
-	private static void refill()
-	{
-		foreach (string[] r in Tables.GetTable("quests").rows)
-		{
+	private static void refill() {
+		foreach (string[] r in Tables.GetTable("quests").rows) {
 			if (quests.Count >= openMax)
 				break;
 			if (!done.Contains(r[0]) && quests.Find(q => q.name == r[0]) == null)
@@ -133,13 +117,11 @@ public class StoryList
 		redraw();
 	}
 
-	private static void redraw()
-	{
+	private static void redraw() {
 		if (Visuals == null)
 			return;
 		Visuals.SetArraySize((uint)quests.Count);
-		for (int i = 0; i < quests.Count; i++)
-		{
+		for (int i = 0; i < quests.Count; i++) {
 			Value elem = InterfaceMC.instance.CreateObject("Object");
 			elem.SetMember("questName", quests[i].name);
 			elem.SetMember("imgIcon", quests[i].request[0].getIcon());
@@ -149,14 +131,12 @@ public class StoryList
 		GUID.questButs.Invoke("update");
 	}
 
-	private static void progress(QuestType type, string name, string target, int count)
-	{
+	private static void progress(QuestType type, string name, string target, int count) {
 		bool changed = false;
 		foreach (StoryQuest q in quests)
 			foreach (QuestRequest req in q.request)
 				if (req.type == type && req.name == name && (req.target == string.Empty || req.target == "-" || req.target == target)
-					&& req.progress < req.count)
-				{
+					&& req.progress < req.count) {
 					req.progress = Math.Min(req.count, req.progress + count);
 					changed = true;
 				}
@@ -168,33 +148,27 @@ public class StoryList
 			GUID.toQuestWindow(shown);
 	}
 
-	public static void onItemSpend(string item, int count)
-	{
+	public static void onItemSpend(string item, int count) {
 		progress(QuestType.SpendItem, item, string.Empty, count);
 	}
 
-	public static void onItemGet(string item, int count)
-	{
+	public static void onItemGet(string item, int count) {
 		progress(QuestType.GetItem, item, string.Empty, count);
 	}
 
-	public static void onTownState(string shopName)
-	{
+	public static void onTownState(string shopName) {
 		progress(QuestType.TownState, shopName, string.Empty, 1);
 	}
 
-	public static void onFarmState(string entityName, string stateName)
-	{
+	public static void onFarmState(string entityName, string stateName) {
 		progress(QuestType.FarmState, stateName, entityName, 1);
 	}
 
-	public static void onEntity(string entityName)
-	{
+	public static void onEntity(string entityName) {
 		progress(QuestType.Entity, entityName, string.Empty, 1);
 	}
 
-	public static void tryOpenQuest(string questName)
-	{
+	public static void tryOpenQuest(string questName) {
 		shown = quests.Find(q => q.name == questName);
 		if (shown == null)
 			return;
@@ -203,8 +177,7 @@ public class StoryList
 	}
 
 	// a done quest pays its reward and makes room for the next; any other only closes
-	public static void tryCollect()
-	{
+	public static void tryCollect() {
 		GUID.questMenu.Invoke("close");
 		if (shown == null || !shown.checkDone())
 			return;
@@ -218,8 +191,7 @@ public class StoryList
 	}
 
 	// a request done at once for rubies, at the price that the quest's window shows
-	public static void tryBoost(int index)
-	{
+	public static void tryBoost(int index) {
 		if (shown == null || index < 0 || index >= shown.request.Count)
 			return;
 		QuestRequest req = shown.request[index];

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // one lot of a trade shop: the goods it wants and what it pays
-public class TraderLot
-{
+public class TraderLot {
 	public Dictionary<string, int> requiredItems = new Dictionary<string, int>();
 	public int rewardCoin;
 	public int rewardExp;
@@ -11,15 +10,12 @@ public class TraderLot
 	public bool active = true;
 	private List<string> goods;
 
-	public TraderLot(List<string> goods)
-	{
+	public TraderLot(List<string> goods) {
 		this.goods = goods;
 	}
 
-	public TraderLot(JSONObject data)
-	{
-		foreach (string pair in data.GetField("items").str.Split(','))
-		{
+	public TraderLot(JSONObject data) {
+		foreach (string pair in data.GetField("items").str.Split(',')) {
 			string[] parts = pair.Split(':');
 			if (parts.Length == 2)
 				requiredItems[parts[0]] = int.Parse(parts[1]);
@@ -29,14 +25,12 @@ public class TraderLot
 		active = !data.HasField("locked");
 	}
 
-	public bool isDone
-	{
+	public bool isDone {
 		get { return PlayerItems.Enought(requiredItems); }
 	}
 
 	// the goods of this shop that the player can make, more of them for a better car and for the second lot
-	public void genLot(int carLevel, bool second)
-	{
+	public void genLot(int carLevel, bool second) {
 		requiredItems.Clear();
 		List<string> known = Entities.tradeFilter();
 		List<string> pool = goods.FindAll(g => known.Contains(g));
@@ -45,8 +39,7 @@ public class TraderLot
 		int total = 2 + carLevel + (second ? 2 : 0);
 		int kinds = Mathf.Min(pool.Count, second ? 2 : 1);
 		rewardCoin = 0;
-		for (int i = 0; i < kinds; i++)
-		{
+		for (int i = 0; i < kinds; i++) {
 			string good = pool[Random.Range(0, pool.Count)];
 			pool.Remove(good);
 			int count = i == kinds - 1 ? total : Random.Range(1, total);
@@ -59,8 +52,7 @@ public class TraderLot
 		iDrop = second ? 0.2f : 0.1f;
 	}
 
-	public JSONObject serialize()
-	{
+	public JSONObject serialize() {
 		JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
 		List<string> items = new List<string>();
 		foreach (KeyValuePair<string, int> pair in requiredItems)

@@ -1,8 +1,7 @@
 using System;
 
 [Serializable]
-public class View
-{
+public class View {
 	public string name = string.Empty;
 	public loopType loop = loopType.NONE;
 }
