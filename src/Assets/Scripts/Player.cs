@@ -31,6 +31,8 @@ public class Player {
 			Harbor.nextShip = long.Parse(save.GetField("ship").str);
 		if (save.HasField("hotel"))
 			Hotel.instance.hotelLevel = int.Parse(save.GetField("hotel").str);
+		Clocks.stepUpdate -= checkNewDay;
+		Clocks.stepUpdate += checkNewDay;
 	}
 
 	public static JSONObject serialize() {
