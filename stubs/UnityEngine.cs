@@ -55,8 +55,8 @@ namespace UnityEngine {
 		static System.Random rnd = new System.Random();
 		public static void InitState(int seed) { rnd = new System.Random(seed); }
 		public static int Range(int min, int max) { return max <= min ? min : rnd.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)rnd.NextDouble() * (max - min); }
-		public static float value { get { return (float)rnd.NextDouble(); } }
+		public static float Range(float min, float max) { return min + value * (max - min); }
+		public static float value { get { return rnd.Next(0, (1 << 24) + 1) / (float)(1 << 24); } }
 	}
 
 	public static class Debug {

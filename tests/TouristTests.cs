@@ -72,6 +72,10 @@ public class TouristTests {
 		Assert.Equal(6, PlayerEntities.instance.wildEntities.FindAll(e => e.name == "plmnc").Count);
 		Play.Send("openHotel true");
 		Assert.Equal("32", Play.Text(GUID.hotelMenu, "txtCoin"));
+		Profile.instance.SaveNow(true, false);
+		Play.Start(UnityEngine.Application.persistentDataPath);
+		Assert.Equal(1, Hotel.level);
+		Assert.Equal(6, PlayerEntities.instance.wildEntities.FindAll(e => e.name == "plmnc").Count);
 	}
 
 	[Fact]

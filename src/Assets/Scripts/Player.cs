@@ -29,8 +29,6 @@ public class Player {
 			Traning.currentState = (TranStates)Enum.Parse(typeof(TranStates), save.GetField("tutor").str);
 		if (save.HasField("ship"))
 			Harbor.nextShip = long.Parse(save.GetField("ship").str);
-		if (save.HasField("hotel"))
-			Hotel.instance.hotelLevel = int.Parse(save.GetField("hotel").str);
 		Clocks.stepUpdate -= checkNewDay;
 		Clocks.stepUpdate += checkNewDay;
 	}

@@ -49,6 +49,9 @@ public class PlayerEntities {
 			if (ent is Decor && ((Decor)ent).ready)
 				Mobs.instance.walkers += ((Decor)ent).tourBonus;
 		recountProduced();
+		JSONObject player = Profile.instance.part("player");
+		if (player.HasField("hotel"))
+			Hotel.level = int.Parse(player.GetField("hotel").str);
 		if (!stepping)
 			Clocks.stepUpdate += step;
 		stepping = true;
