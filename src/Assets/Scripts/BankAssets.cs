@@ -6,15 +6,6 @@ public class GoodBonus {
 	public int count;
 }
 
-public class virtualGood {
-	public string tag;
-	public string item;
-	public int count;
-	public float price;
-	public bankPromoIcons showBanner;
-	public GoodBonus[] bonuses;
-}
-
 // the packs that the bank sells: bank.txt, rubies first, then coins
 public class BankAssets {
 	private static virtualGood[] goods;

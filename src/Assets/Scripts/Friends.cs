@@ -1,15 +1,5 @@
 using System.Collections.Generic;
 
-public class Friend {
-	public string FBid;
-	public string Name;
-	public string face = string.Empty;
-	public int level;
-	public bool plays;
-	public bool busy;
-	public friendInviteState inviteState = friendInviteState.NONE;
-}
-
 // the player's friends, kept in the save: those who play work in the factories, the others may be invited
 public class Friends {
 	public static Friends instance = new Friends();

@@ -1,13 +1,5 @@
 using System.Collections.Generic;
 
-public class ItemType {
-	public string name;
-	public ItemCategory category;
-	public int price;
-	public int icon;
-	public int iconID;
-}
-
 public class Items {
 	private static Dictionary<string, ItemType> types;
 
