@@ -20,7 +20,10 @@ public class TouristTests {
 	[Fact]
 	public void TouristSpawnedAsksAndIsFed() {
 		Play.Free();
+		Assert.Equal("2(-1)", Play.Text(GUID.expBar, "txtMagic"));
+		Assert.Equal(2, Mobs.maxCount());
 		FinishFountain();
+		Assert.Equal(0, Mobs.maxCount());
 		Until(() => Mobs.askers.Count > 0, 300f);
 		SingleMob mob = Mobs.askers[0];
 		string good = mob.goodNeeded;

@@ -65,10 +65,12 @@ public class UpgradeTests {
 		Decor fountain = Play.Find<Decor>("dec_fountain");
 		Play.Send("openUp " + fountain.ID);
 		Assert.Equal("Фонтан", Play.Text(GUID.repairMenu, "txtName"));
-		PlayerItems.AddItem("hammer", 1);
-		PlayerItems.AddItem("boards", 2);
 		Play.Send("TryRepair true");
+		Assert.False(fountain.ready);
+		Assert.Equal("6", Play.Text(GUID.NAWind, "txtButton"));
+		Play.Send("NABuy true");
 		Assert.True(fountain.ready);
+		Assert.Equal(14, PlayerItems.itemCount("ruby"));
 		Assert.Equal(4, Mobs.instance.walkers);
 		Assert.Equal(2, PlayerItems.tourHid);
 		Assert.DoesNotContain("unfinished", fountain.serialize().ToString());
