@@ -136,7 +136,7 @@ public class MainMC : Movie {
 		Shop.goodGrab = null;
 		clip.SetMember("x", x);
 		clip.SetMember("y", y);
-		GUID.lastNA = NAType.craft;
+		GUID.NAstate = string.Empty;
 		PlayerEntities.tryEntityBuy(placing, clip);
 	}
 

@@ -201,6 +201,7 @@ public class PlayerEntities {
 		EntityBase prefab = Entities.GetEntityPrefab(name);
 		Dictionary<string, ShopType> types = ShopTable.getTypes(getEntityCount());
 		Vector2 at = new Vector2((float)clip.GetMember("x").GetNumber(), (float)clip.GetMember("y").GetNumber());
+		// bought through the NA window: at the spot where the drop had no coins
 		if (GUID.lastNA == NAType.build && GUID.NAstate == name)
 			at = GUID.NAplace;
 		Petholder nest = prefab.WhoAmI == EntityTypes.ANIMAL ? MainMC.freeNest(name, false) : null;
