@@ -14,6 +14,7 @@ public class PlayerEntities {
 	public static List<string> notProduced = new List<string>();
 	private static int lastID = 10;
 	private static bool stepping = false;
+	private static HashSet<EntityBase> ticking = new HashSet<EntityBase>();
 
 	public List<Entity> farmEntities = new List<Entity>();
 	public List<EntityBase> buildings = new List<EntityBase>();
@@ -49,6 +50,7 @@ public class PlayerEntities {
 			if (ent is Decor && ((Decor)ent).ready)
 				Mobs.instance.walkers += ((Decor)ent).tourBonus;
 		recountProduced();
+		ticking = new HashSet<EntityBase>(instance.farmEntities);
 		JSONObject player = Profile.instance.part("player");
 		if (player.HasField("hotel"))
 			Hotel.level = int.Parse(player.GetField("hotel").str);
@@ -122,9 +124,16 @@ public class PlayerEntities {
 			yield return ent;
 	}
 
+	// each second the running timers step, and once more the one that ends
 	private static void step() {
-		foreach (EntityBase ent in new List<EntityBase>(all()))
-			ent.Update();
+		foreach (EntityBase ent in new List<EntityBase>(all())) {
+			if (ent.timerOn || ticking.Contains(ent))
+				ent.Update();
+			if (ent.timerOn)
+				ticking.Add(ent);
+			else
+				ticking.Remove(ent);
+		}
 	}
 
 	public static EntityBase GetByID(int ID, EntityTypes type = EntityTypes.NONE) {
