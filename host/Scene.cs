@@ -51,17 +51,17 @@ public static class Scene {
 			new Decor { name = "dec_fountain", WhoAmI = EntityTypes.DECOR, iconID = 40, tourBonus = 2, toBuild = Stacks("hammer:1,boards:2") },
 			new Decor { name = "dec_bench", WhoAmI = EntityTypes.DECOR, iconID = 41, tourBonus = 1, toBuild = Stacks("nails:2") },
 			Shop("sh_bakery", 20, false, 1, "bread,wheat,popcorn"),
-			Shop("sh_market", 21, false, 2, "egg,apple,corn"),
+			Shop("sh_market", 21, false, 2, "egg,apple,corn", loopType.DELAYED),
 			Shop("sh_fruit", 22, true, 1, "apple,coconut"),
 			Shop("sh_hotdog", 23, true, 1, "bread,egg"),
 			Shop("sh_icecream", 24, true, 1, "egg,apple"),
 		};
 	}
 
-	static TownShop Shop(string name, int icon, bool isCar, int carLevel, string goods) {
+	static TownShop Shop(string name, int icon, bool isCar, int carLevel, string goods, loopType loop = loopType.PERMANENT) {
 		return new TownShop { name = name, WhoAmI = EntityTypes.SHOP, iconID = icon, isCar = isCar, carLevel = carLevel,
 			myGoods = new List<string>(goods.Split(',')), tables = new List<Vector2> { V(0, 0), V(1, 0), V(0, 1) },
-			looks = new View { name = "idle", loop = loopType.PERMANENT }, moveBubble = V(0, -20) };
+			looks = new View { name = "idle", loop = loop }, moveBubble = V(0, -20) };
 	}
 
 	static Car Car(string name, int levelNeeded, Vector2 park, params CarLevel[] levels) {

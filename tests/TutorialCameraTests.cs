@@ -84,14 +84,13 @@ public class TutorialCameraTests {
 		Play.Free();
 		GUID.playStorage();
 		Assert.True(GUID.storBar.GetMember("isOpen").GetBool());
-		Entity bed = PlayerEntities.instance.farmEntities.Find(e => e.name == "gb_bed");
-		bed.lastAnim = "dance";
-		Clocks.animQueue.Add(new ForAnim(bed, "dance", 0.5f));
+		TownShop market = Play.Find<TownShop>("sh_market");
+		Assert.Single(Clocks.animQueue);
 		Play.Run(1.2f);
 		Play.Tick();
 		Play.Tick();
 		Assert.False(GUID.storBar.GetMember("isOpen").GetBool());
 		Assert.Empty(Clocks.animQueue);
-		Assert.Contains("playAnim", bed.Visuals.calls);
+		Assert.Contains("playAnim", market.Visuals.calls);
 	}
 }

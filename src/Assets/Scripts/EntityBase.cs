@@ -64,7 +64,11 @@ public class EntityBase {
 		if (look == null || Visuals == null)
 			return;
 		lastAnim = look.name;
-		Visuals.Invoke("playAnim", look.name, look.loop == loopType.PERMANENT);
+		// a delayed one waits in the clock's queue, and plays if nothing else was played meanwhile
+		if (look.loop == loopType.DELAYED)
+			Clocks.animQueue.Add(new ForAnim(this, look.name, 1f));
+		else
+			Visuals.Invoke("playAnim", look.name, look.loop == loopType.PERMANENT);
 	}
 
 	// faces the point it walks to

@@ -213,12 +213,12 @@ public class PlayerEntities {
 		// bought through the NA window: at the spot where the drop had no coins
 		if (GUID.lastNA == NAType.build && GUID.NAstate == name)
 			at = GUID.NAplace;
-		Petholder nest = prefab.WhoAmI == EntityTypes.ANIMAL ? MainMC.freeNest(name, false) : null;
 		if (prefab == null || !types.ContainsKey(name) || types[name].disabled != disableType.ENABLED
 			|| !MainMC.instance.TryPlace(at.x, at.y)) {
 			mapRoot.Invoke("DestroyEntity", clip);
 			return;
 		}
+		Petholder nest = prefab.WhoAmI == EntityTypes.ANIMAL ? MainMC.freeNest(name, false) : null;
 		if (prefab.WhoAmI == EntityTypes.ANIMAL && nest == null) {
 			mapRoot.Invoke("DestroyEntity", clip);
 			nest = MainMC.freeNest(name, true);
