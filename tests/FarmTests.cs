@@ -155,4 +155,22 @@ public class FarmTests {
 		Play.Send("NABuy true");
 		Assert.Null(Play.Find<Plant>("tr_trash"));
 	}
+
+	[Fact]
+	public void FullNestBuysAPlaceForTheNextAnimal() {
+		Play.Free();
+		Petholder nest = Play.Find<Petholder>("nest_chicken");
+		Play.Send("ShopDrag an_chicken");
+		Play.Send("DragDrop 520 880");
+		Assert.Equal(3, nest.petsInside.Count);
+		Play.Send("ShopDrag an_chicken");
+		Play.Send("DragDrop 520 880");
+		Assert.Equal(3, nest.petsInside.Count);
+		Assert.Equal("5", Play.Text(GUID.NAWind, "txtButton"));
+		Play.Send("NABuy true");
+		Assert.Equal(4, nest.petsInside.Count);
+		Assert.Equal(4, nest.stackSlotAvail);
+		Assert.Equal(15, PlayerItems.itemCount("ruby"));
+		Assert.Contains("\"slot\":\"4\"", nest.serialize().ToString());
+	}
 }
