@@ -35,7 +35,7 @@ public static class Scene {
 					State("cut_axe", StateType.BROKEN, 1, 0, "", "boards:1", 5) } },
 			new Plant { name = "tr_trash", WhoAmI = EntityTypes.PLANT, iconID = 3, myTool = "rake", maxDrops = 0,
 				states = new List<EntityState> { State("trash", StateType.IDLE), State("cut_rake", StateType.BROKEN, 1, 0, "", "", 3) } },
-			new Plant { name = "plmnc", WhoAmI = EntityTypes.PLANT, iconID = 4, maxDrops = 0,
+			new Plant { name = "plmnc", WhoAmI = EntityTypes.PLANT, iconID = 4, maxDrops = -1,
 				states = new List<EntityState> { State("stay", StateType.IDLE) } },
 			new Entity { name = "fc_bakery", WhoAmI = EntityTypes.FACTORY, iconID = 5, stackSlotBase = 2, StackSlotMax = 4, states = new List<EntityState> {
 				State("idle", StateType.IDLE),
