@@ -24,7 +24,7 @@ public class Decor : EntityBase {
 	}
 
 	public void init(int newID, JSONObject data) {
-		pos = new Vector2(int.Parse(data.GetField("posX").str) * Entities.cSize, int.Parse(data.GetField("posY").str) * Entities.cSize);
+		loadCell(data);
 		ready = !data.HasField("unfinished");
 		init(newID, (Value)null);
 		revert = data.HasField("revert");
@@ -34,9 +34,7 @@ public class Decor : EntityBase {
 		if (lastSave != null && !needResave)
 			return lastSave;
 		lastSave = new JSONObject(JSONObject.Type.OBJECT);
-		lastSave.AddField("asset", name);
-		lastSave.AddField("posX", ((int)(pos.x / Entities.cSize)).ToString());
-		lastSave.AddField("posY", ((int)(pos.y / Entities.cSize)).ToString());
+		saveCell(lastSave);
 		if (!ready)
 			lastSave.AddField("unfinished", string.Empty);
 		if (revert)

@@ -109,7 +109,7 @@ public class Entity : EntityBase {
 	}
 
 	public void init(int newID, JSONObject data) {
-		pos = new Vector2(int.Parse(data.GetField("posX").str) * Entities.cSize, int.Parse(data.GetField("posY").str) * Entities.cSize);
+		loadCell(data);
 		if (data.HasField("slot"))
 			stackSlotAvail = int.Parse(data.GetField("slot").str);
 		if (data.HasField("worker") && Friends.instance.friends.ContainsKey(data.GetField("worker").str)) {
@@ -131,9 +131,7 @@ public class Entity : EntityBase {
 		if (lastSave != null && !needResave)
 			return lastSave;
 		JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
-		res.AddField("asset", name);
-		res.AddField("posX", ((int)(pos.x / Entities.cSize)).ToString());
-		res.AddField("posY", ((int)(pos.y / Entities.cSize)).ToString());
+		saveCell(res);
 		res.AddField("state", currentState.name);
 		if (currentTimer >= 0)
 			res.AddField("time", currentTimer.ToString());
@@ -164,7 +162,7 @@ public class Entity : EntityBase {
 		}
 	}
 
-	private List<EntityState> busyStates() {
+	protected List<EntityState> busyStates() {
 		List<EntityState> res = new List<EntityState>();
 		foreach (EntityState state in states)
 			if (state.type == StateType.BUSY)
@@ -276,12 +274,8 @@ public class Entity : EntityBase {
 		return true;
 	}
 
-	public void tryFindGardenBed(StateType type) {
-		findNext(type);
-	}
-
 	// the menu moves to the next entity of this kind in that state, or closes
-	protected void findNext(StateType type) {
+	public void tryFindGardenBed(StateType type) {
 		if (status == type) {
 			OnClick();
 			return;

@@ -71,6 +71,17 @@ public class EntityBase {
 			Visuals.Invoke("playAnim", look.name, look.loop == loopType.PERMANENT);
 	}
 
+	// a save keeps the entity's name and its map cell
+	protected void saveCell(JSONObject save) {
+		save.AddField("asset", name);
+		save.AddField("posX", ((int)(pos.x / Entities.cSize)).ToString());
+		save.AddField("posY", ((int)(pos.y / Entities.cSize)).ToString());
+	}
+
+	protected void loadCell(JSONObject save) {
+		pos = new Vector2(int.Parse(save.GetField("posX").str) * Entities.cSize, int.Parse(save.GetField("posY").str) * Entities.cSize);
+	}
+
 	// faces the point it walks to
 	public void revCalibrate(Vector2 target) {
 		revert = target.x - pos.x > target.y - pos.y;

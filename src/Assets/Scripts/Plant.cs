@@ -72,14 +72,12 @@ public class Plant : Entity {
 
 	public string firstBusy {
 		get {
-			foreach (EntityState state in states)
-				if (state.type == StateType.BUSY)
-					return state.name;
-			return string.Empty;
+			List<EntityState> busy = busyStates();
+			return busy.Count > 0 ? busy[0].name : string.Empty;
 		}
 	}
 
 	public void tryFindPlant(StateType type) {
-		findNext(type);
+		tryFindGardenBed(type);
 	}
 }

@@ -13,7 +13,6 @@ public class PlayerEntities {
 	public static bool needResave = false;
 	public static List<string> notProduced = new List<string>();
 	private static int lastID = 10;
-	private static bool stepping = false;
 	private static HashSet<EntityBase> ticking = new HashSet<EntityBase>();
 
 	public List<Entity> farmEntities = new List<Entity>();
@@ -54,36 +53,35 @@ public class PlayerEntities {
 		JSONObject player = Profile.instance.part("player");
 		if (player.HasField("hotel"))
 			Hotel.level = int.Parse(player.GetField("hotel").str);
-		if (!stepping)
-			Clocks.stepUpdate += step;
-		stepping = true;
+		Clocks.stepUpdate -= step;
+		Clocks.stepUpdate += step;
 		loadInProgress = false;
 	}
 
-	private static EntityBase load(JSONObject data) {
+	private static void load(JSONObject data) {
 		EntityBase prefab = Entities.GetEntityPrefab(data.GetField("asset").str);
 		if (prefab == null) {
 			Debug.LogError("No prefab for " + data.GetField("asset").str);
-			return null;
+			return;
 		}
 		int newID = assignID;
 		if (prefab is Petholder) {
 			Petholder nest = ((Petholder)prefab).GetClone();
 			instance.buildings.Add(nest);
 			nest.init(newID, data);
-			return nest;
+			return;
 		}
 		if (prefab is TownShop) {
 			TownShop shop = ((TownShop)prefab).GetClone();
 			instance.tradeEntities.Add(shop);
 			shop.init(newID, data);
-			return shop;
+			return;
 		}
 		if (prefab is Decor) {
 			Decor dec = ((Decor)prefab).GetClone();
 			instance.buildings.Add(dec);
 			dec.init(newID, data);
-			return dec;
+			return;
 		}
 		Entity ent = ((Entity)prefab).GetClone();
 		if (ent is Plant && data.HasField("drops"))
@@ -95,7 +93,6 @@ public class PlayerEntities {
 		ent.init(newID, data);
 		if (instance.wildEntities.Contains(ent))
 			cityRoot.Invoke("addIsoChild", ent.Visuals);
-		return ent;
 	}
 
 	public static JSONObject serialize() {
