@@ -69,8 +69,6 @@ namespace Scaleform {
 			return members[name];
 		}
 
-		public bool HasMember(string name) { return members.ContainsKey(name); }
-
 		public uint GetArraySize() { return (uint)elements.Count; }
 
 		public void SetArraySize(uint size) {
