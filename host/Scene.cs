@@ -99,6 +99,9 @@ public static class Scene {
 	public static void Build(string saveDir) {
 		ResetStatics();
 		Application.persistentDataPath = saveDir;
+		// where the map movie's art draws the hotel's container and the premade clips that the camera centres on
+		Scaleform.Movie.places = new Dictionary<string, Vector2> { { "hotel", V(800, 400) }, { "Hotel", V(800, 400) },
+			{ "Port", V(1200, 0) }, { "Storage", V(480, 720) } };
 		new GameObject("Entities").AddComponent<Entities>(e => e.prefabs = Prefabs());
 		new GameObject("Game").AddComponent<Game>(g => g.pluginsOnGameStart = new GameObject[0]);
 		new GameObject("Language").AddComponent<Language>();
@@ -145,9 +148,9 @@ public static class Scene {
 		new GameObject("CarPark").AddComponent<CarPark>(c => {
 			c.delivery = Car("delivery", 1, V(40, 40), Level(4, "car_delivery1", 0, "hammer:1,nails:2"),
 				Level(8, "car_delivery2", 1, "hammer:2,nails:3,boards:2"), Level(12, "car_delivery3", 2, ""));
-			c.fruit = Car("fruit", 2, V(-200, 100), Level(0, "car_fruit0", 3, "boards:2,nails:1"), Level(4, "car_fruit1", 4, "boards:3,hammer:1"), Level(6, "car_fruit2", 5, ""));
-			c.hotdog = Car("hotdog", 3, V(-200, 200), Level(0, "car_hotdog0", 6, "boards:2,nails:2"), Level(4, "car_hotdog1", 7, "boards:3,hammer:2"), Level(6, "car_hotdog2", 8, ""));
-			c.icecream = Car("icecream", 4, V(-200, 300), Level(0, "car_ice0", 9, "boards:3,nails:2"), Level(4, "car_ice1", 10, "boards:4,hammer:2"), Level(6, "car_ice2", 11, ""));
+			c.fruit = Car("fruit", 3, V(-200, 100), Level(0, "car_fruit0", 3, "boards:2,nails:1"), Level(4, "car_fruit1", 4, "boards:3,hammer:1"), Level(6, "car_fruit2", 5, ""));
+			c.hotdog = Car("hotdog", 4, V(-200, 200), Level(0, "car_hotdog0", 6, "boards:2,nails:2"), Level(4, "car_hotdog1", 7, "boards:3,hammer:2"), Level(6, "car_hotdog2", 8, ""));
+			c.icecream = Car("icecream", 5, V(-200, 300), Level(0, "car_ice0", 9, "boards:3,nails:2"), Level(4, "car_ice1", 10, "boards:4,hammer:2"), Level(6, "car_ice2", 11, ""));
 		});
 		new GameObject("PushNotifications").AddComponent<PushNotifications>();
 		new GameObject("Camera").AddComponent<CameraMovie>();

@@ -27,7 +27,7 @@ namespace Scaleform {
 		Dictionary<string, Value> members = new Dictionary<string, Value>();
 		List<Value> elements = new List<Value>();
 		internal Movie movie;
-		Value parent;
+		Value parent, isoParent;
 		string key;
 		public string label;
 		public List<string> calls = new List<string>();
@@ -61,12 +61,28 @@ namespace Scaleform {
 		}
 
 		public Value GetMember(string name) {
+			// a map clip's point, as the renderer answers it: where it stands, with the containers it was added to
+			if (name == "screenPt" && movie != null && movie.isMap) {
+				double x = 0, y = 0;
+				for (Value v = this; v != null; v = v.isoParent) {
+					x += v.members.ContainsKey("x") ? v.members["x"].GetNumber() : 0;
+					y += v.members.ContainsKey("y") ? v.members["y"].GetNumber() : 0;
+				}
+				return Point(x, y);
+			}
 			if (!members.ContainsKey(name)) {
 				SetMember(name, NewObject(movie));
 				// a window of the UI movie starts closed
 				if (movie != null && movie.isUI && this == movie.root) members[name].SetMember("isOpen", false);
 			}
 			return members[name];
+		}
+
+		Value Point(object x, object y) {
+			Value res = NewObject(movie);
+			res.SetMember("x", x);
+			res.SetMember("y", y);
+			return res;
 		}
 
 		public uint GetArraySize() { return (uint)elements.Count; }
@@ -167,8 +183,22 @@ namespace Scaleform {
 					if (w.members.ContainsKey("isOpen") && w.members["isOpen"].GetBool()) open = true;
 				answer = Wrap(open);
 			}
-			if (name == "CreateEntity" || name == "CreateContainer")
+			if (name == "CreateEntity" || name == "CreateContainer") {
 				answer.label = string.Join("#", Array.ConvertAll(args, a => Convert.ToString(a, CultureInfo.InvariantCulture)));
+				if (args[0] is string && Movie.places.ContainsKey((string)args[0])) {
+					answer.SetMember("x", Movie.places[(string)args[0]].x);
+					answer.SetMember("y", Movie.places[(string)args[0]].y);
+				}
+			}
+			// the map's placing: a clip moves, joins a container, and a map point is answered as it stands
+			if (name == "moveTo") {
+				SetMember("x", args[0]);
+				SetMember("y", args[1]);
+			}
+			if (name == "addIsoChild" && args[0] is Value)
+				((Value)args[0]).isoParent = this;
+			if (name == "isoToScreen")
+				answer = Point(args[0], args[1]);
 			if (movie != null) movie.Print(this, name, args);
 			return answer;
 		}
@@ -188,6 +218,8 @@ namespace Scaleform {
 		internal int createdFrame;
 		internal bool registered;
 		public bool isUI, isMap;
+		// where the map movie's art draws its named clips and containers (the host's scene gives them)
+		public static Dictionary<string, Vector2> places = new Dictionary<string, Vector2>();
 		static readonly string[] mapPrints = { "CreateEntity", "DestroyEntity", "bubble", "flyItem", "MoveViewPort", "SetZoom" };
 
 		public Movie(SFManager sfmgr, SFMovieCreationParams cp) {

@@ -105,6 +105,31 @@ public class FarmTests {
 	}
 
 	[Fact]
+	public void AnimalFedFromTheStorageOrThroughTheNaWindow() {
+		Play.Free();
+		Petholder nest = Play.Find<Petholder>("nest_chicken");
+		Entity hen = nest.petsInside[0], other = nest.petsInside[1];
+		Play.Send("DragItem storage chicken_food");
+		Play.Send("ItemDrop " + Bed(0).ID);
+		Play.Send("ItemDrop " + hen.ID);
+		Assert.Equal("fed", hen.currentState.name);
+		Assert.Equal(StateType.IDLE, Bed(0).status);
+		Play.Send("ItemDrop " + hen.ID);
+		Assert.Equal(1, PlayerItems.itemCount("chicken_food"));
+		Play.Send("DragItem storage wheat");
+		Play.Send("ItemDrop " + other.ID);
+		Assert.Equal("hungry", other.currentState.name);
+
+		PlayerItems.RemoveItem("chicken_food", 1);
+		Play.Send("DragItem an_chicken fed");
+		Play.Send("ItemDrop " + other.ID);
+		Play.Send("NABuy true");
+		Assert.Equal("fed", other.currentState.name);
+		Assert.False(GUID.taskMenu.GetMember("isOpen").GetBool());
+		Assert.True(GUID.timerMenu.GetMember("isOpen").GetBool());
+	}
+
+	[Fact]
 	public void BoostCostsRubiesAndNeedsThem() {
 		Play.Free();
 		Entity bakery = Play.Find<Entity>("fc_bakery");
@@ -147,6 +172,8 @@ public class FarmTests {
 		Assert.Equal(0, PlayerItems.itemCount("axe"));
 		Assert.Equal(1, PlayerItems.itemCount("boards"));
 		Assert.DoesNotContain(old, PlayerEntities.instance.farmEntities);
+		Play.Send("RedrawSeed true");
+		Assert.False(GUID.seedMenu.GetMember("isOpen").GetBool());
 
 		Plant trash = Play.Find<Plant>("tr_trash");
 		Play.Send("DragItem tr_ cut_rake");

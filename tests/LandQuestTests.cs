@@ -25,6 +25,26 @@ public class LandQuestTests {
 	}
 
 	[Fact]
+	public void FarmBuildingStandsOnlyOnOwnedFarmLand() {
+		string dir = Play.Free();
+		int beds = PlayerEntities.getSingleCount("gb_bed");
+		foreach (string spot in new string[] { "480 960", "99999 -99999" }) {
+			Play.Send("ShopDrag gb_bed");
+			Play.Send("DragDrop " + spot);
+		}
+		Assert.Equal(beds, PlayerEntities.getSingleCount("gb_bed"));
+		Assert.Equal(500, PlayerItems.itemCount("coin"));
+
+		Player.instance.level = 2;
+		Play.Send("SaleTap false");
+		Play.Send("BuyGround false");
+		Play.Send("ShopDrag gb_bed");
+		Play.Send("DragDrop 480 960");
+		Assert.Equal(beds + 1, PlayerEntities.getSingleCount("gb_bed"));
+		Assert.Contains("\"posX\":\"12\",\"posY\":\"24\"", File.ReadAllText(dir + "/Resort.json"));
+	}
+
+	[Fact]
 	public void LandNeedsItsLevelAndCoins() {
 		Play.Free();
 		Play.Send("SaleTap true");

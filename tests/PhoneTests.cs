@@ -27,6 +27,10 @@ public class PhoneTests {
 		Play.Send("callFriend false 101");
 		Assert.Equal(string.Empty, bakery.worker);
 		Assert.False(Friends.instance.friends["101"].busy);
+		Assert.InRange(bakery.currentTimer - Clocks.time, left - 2, left);
+		Play.Run(0.2f);
+		Play.Send("callFriend false 101");
+		Assert.InRange(bakery.currentTimer - Clocks.time, left * 0.86f - 2, left * 0.86f + 1);
 	}
 
 	[Fact]
@@ -51,8 +55,14 @@ public class PhoneTests {
 		Assert.Equal("10", Play.Text(GUID.bankMenu.GetMember("BankObject1"), "txtReward"));
 		Play.Send("BankOpen true");
 		Assert.Equal("500", Play.Text(GUID.bankMenu.GetMember("BankObject1"), "txtReward"));
+		Play.Send("openOffer true");
+		Scaleform.Value pack = GUID.specialMenu1.GetMember("specItem1");
+		Assert.Equal("Скидка 50%", Play.Text(GUID.specialMenu1, "txtText"));
+		Assert.Equal("55", Play.Text(pack, "txtReward"));
+		Assert.Equal("4.99$", Play.Text(pack, "txtPrice"));
+		Assert.Equal("2", pack.GetMember("dataProvider").GetElement(0).GetMember("txtCount").GetString());
 		Play.Run(0.2f);
-		Assert.Contains("unpaid", Printed(() => Play.Send("BankBuy ruby_s")));
+		Assert.Contains("billing: purchase ruby_m: unpaid", Printed(() => Play.Send("BankBuy " + pack.GetMember("txtTag").GetString())));
 		Assert.Equal(20, PlayerItems.itemCount("ruby"));
 	}
 

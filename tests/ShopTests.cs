@@ -8,13 +8,13 @@ public class ShopTests {
 		string dir = Play.Free();
 		int beds = PlayerEntities.getSingleCount("gb_bed");
 		Play.Send("ShopDrag gb_bed");
-		Play.Send("DragDrop 400 400");
+		Play.Send("DragDrop 280 1120");
 		Assert.Equal(beds + 1, PlayerEntities.getSingleCount("gb_bed"));
 		Assert.Equal(400, PlayerItems.itemCount("coin"));
-		Assert.Contains("\"posX\":\"10\",\"posY\":\"10\"", System.IO.File.ReadAllText(dir + "/Resort.json"));
+		Assert.Contains("\"posX\":\"7\",\"posY\":\"28\"", System.IO.File.ReadAllText(dir + "/Resort.json"));
 
 		Play.Send("ShopDrag gb_bed");
-		Play.Send("DragDrop 400 400");
+		Play.Send("DragDrop 280 1120");
 		Assert.Equal(beds + 1, PlayerEntities.getSingleCount("gb_bed"));
 		Assert.Equal(400, PlayerItems.itemCount("coin"));
 	}
@@ -24,7 +24,7 @@ public class ShopTests {
 		Play.Free();
 		PlayerItems.RemoveItem("coin", 460);
 		Play.Send("ShopDrag nest_chicken");
-		Play.Send("DragDrop 800 800");
+		Play.Send("DragDrop 200 1160");
 		Assert.True(GUID.NAWind.GetMember("isOpen").GetBool());
 		Assert.Equal("33", Play.Text(GUID.NAWind, "txtButton"));
 		Play.Send("NABuy true");

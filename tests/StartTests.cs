@@ -10,6 +10,8 @@ public class StartTests {
 		Assert.Equal("1", Play.Text(GUID.expBar, "txtLevel"));
 		Assert.Equal("0/20", Play.Text(GUID.expBar, "txtExp"));
 		Assert.True(Traning.isActive);
+		Assert.Equal(3u, GUID.questButs.GetMember("dataProvider").GetArraySize());
+		Assert.Equal("q_wheat", GUID.questButs.GetMember("dataProvider").GetElement(0).GetMember("questName").GetString());
 		Assert.NotNull(Play.Find<Petholder>("nest_chicken"));
 		Assert.True(File.Exists(Path.Combine(dir, "Resort.json")));
 	}
@@ -34,6 +36,8 @@ public class StartTests {
 		Petholder loaded = Play.Find<Petholder>("nest_chicken");
 		Assert.Equal(2, loaded.petsInside.Count);
 		Assert.Contains(loaded.petsInside, p => p.currentState.name == "fed" && p.timerOn);
+		Play.Send("openUp " + loaded.ID);
+		Assert.InRange(GUID.timerMenu.GetMember("fltTimer").GetNumber(), 0, 50);
 		Assert.Equal(lots, Play.Find<TownShop>("sh_bakery").serialize().ToString());
 		Assert.Equal(1, CarPark.instance.delivery.level);
 	}

@@ -44,6 +44,44 @@ public class TouristTests {
 		Until(() => !Mobs.instance.mobList.Contains(mob), 300f);
 	}
 
+	// the game's next draw of chance is one that passes the check
+	static void Seed(System.Func<float, bool> check) {
+		int seed = 0;
+		do UnityEngine.Random.InitState(++seed); while (!check(UnityEngine.Random.value));
+		UnityEngine.Random.InitState(seed);
+	}
+
+	[Fact]
+	public void TouristInAShopAsksForItsGoodAndTheWantedListStays() {
+		Play.Free();
+		TownShop market = Play.Find<TownShop>("sh_market");
+		SingleMob mob = new SingleMob(false, string.Empty);
+		Mobs.instance.mobList.Add(mob);
+		Until(() => mob.myShop == -100);
+		MovementHandler.stopMover(mob.ID);
+		mob.curPos = market.mySlot;
+		mob.pos = Trailer.getCrossroad((int)mob.curPos.x, (int)mob.curPos.y);
+		Seed(v => v > 0.7f);
+		mob.Reached();
+		Until(() => mob.nested);
+		MovementHandler.stopMover(mob.ID);
+		Seed(v => v < 0.5f);
+		mob.Reached();
+		Assert.Contains(mob, Mobs.askers);
+		Assert.Contains(mob.goodNeeded, market.myGoods);
+
+		Play.Send("openUp " + market.ID);
+		Play.Send("openUp " + market.ID);
+		Assert.True(PlayerItems.visuals.GetMember("isOpen").GetBool());
+		Assert.Equal(mob.goodNeeded, PlayerItems.visuals.GetMember("dataProvider").GetElement(0).GetMember("itemName").GetString());
+		Play.Send("DragItem storage " + mob.goodNeeded);
+		Play.Send("ItemDrop " + mob.ID);
+		Assert.DoesNotContain(mob, Mobs.askers);
+		Assert.Equal("Туристы просят", Play.Text(PlayerItems.visuals, "txtName"));
+		Assert.NotEqual("wheat", PlayerItems.visuals.GetMember("dataProvider").GetElement(0).GetMember("itemName").GetString());
+		Until(() => !Mobs.instance.mobList.Contains(mob), 300f);
+	}
+
 	[Fact]
 	public void ShipArrivesPaysItsTouristsAndComesAgain() {
 		Play.Free();

@@ -78,9 +78,16 @@ public class TradeTests {
 		Play.Run(0.2f);
 		Play.Send("goTrade 0");
 		Assert.False(CarPark.instance.delivery.onTheRun);
+		Play.Tick();
+		TraderLot rolled = shop.currentJobs[0];
 		Play.Send("Boost " + shop.ID);
 		Assert.Equal(18, PlayerItems.itemCount("ruby"));
 		Assert.True(shop.nextTime <= Clocks.time);
+		Assert.NotSame(rolled, shop.currentJobs[0]);
+		rolled = shop.currentJobs[0];
+		Play.Tick();
+		Play.Tick();
+		Assert.Same(rolled, shop.currentJobs[0]);
 	}
 
 	[Fact]
@@ -89,7 +96,7 @@ public class TradeTests {
 		Car wagon = CarPark.instance.fruit;
 		Play.Send("openUp " + wagon.ID);
 		Assert.True(GUID.alertMenu.GetMember("isOpen").GetBool());
-		Player.instance.level = 2;
+		Player.instance.level = 3;
 		PlayerItems.AddItem("boards", 2);
 		PlayerItems.AddItem("nails", 1);
 		Play.Send("openUp " + wagon.ID);
@@ -97,8 +104,16 @@ public class TradeTests {
 		Play.Send("TryRepair true");
 		Assert.Equal(1, wagon.level);
 		Assert.Equal(2, wagon.asShop.currentJobs.Count);
+		Play.Tick();
+		Assert.True(wagon.asShop.nextTime < 0);
+		Assert.Equal(2, wagon.asShop.bubble);
+		Play.Send("switchSides false");
+		Assert.Equal(wagon.asShop.iconID, GUID.newShopSide.GetMember("dataProvider").GetElement(2).GetMember("imgIcon").GetInt());
+		Assert.Contains("\"fru\":{\"lev\":\"1\",\"job\":{\"jobs\":", CarPark.serialize().ToString());
+		Assert.DoesNotContain("{\"jobs\"", PlayerEntities.serialize().ToString());
 
-		Give(wagon.asShop.currentJobs[0]);
+		TraderLot lot = wagon.asShop.currentJobs[0];
+		Give(lot);
 		Play.Send("openUp " + wagon.ID);
 		Play.Run(0.2f);
 		Play.Send("goTrade 0");
@@ -106,9 +121,12 @@ public class TradeTests {
 		Play.Send("DropReached 0 0 1");
 		Play.Run(20f);
 		Assert.True(wagon.onTheRun);
-		wagon.asShop.nextTime = Clocks.time;
-		for (int i = 0; i < 5000 && wagon.onTheRun; i++)
+		wagon.asShop.nextTime = Clocks.time + 1;
+		for (int i = 0; i < 5000 && wagon.onTheRun; i++) {
 			UnityEngine.Engine.Frame(Program.frame);
+			System.Threading.Thread.Sleep(1);
+		}
 		Assert.False(wagon.onTheRun);
+		Assert.NotSame(lot, wagon.asShop.currentJobs[0]);
 	}
 }

@@ -64,18 +64,16 @@ public class TutorialCameraTests {
 	}
 
 	[Fact]
-	public void CenteringGlidesToItsPointInsideTheBounds() {
+	public void CenteringGlidesToWhereTheClipStandsInsideTheBounds() {
 		Play.Free();
 		Play.Run(3f);
-		Scaleform.Value spot = PlayerEntities.premade[0];
-		spot.GetMember("screenPt").SetMember("x", 1000);
-		spot.GetMember("screenPt").SetMember("y", 600);
-		CameraMovie.centerOn(spot);
+		CameraMovie.centerOn(PlayerEntities.premade[(int)premadeObject.Hotel]);
 		Play.Run(3f);
 		Assert.False(CameraMovie.moveVP);
-		Assert.InRange(Vector2.Distance(MainMC.instance.GetViewPortOffset(), new Vector2(360, 240)), 0, 10);
-		spot.GetMember("screenPt").SetMember("x", 9000);
-		CameraMovie.quickCenter(spot);
+		Assert.InRange(Vector2.Distance(MainMC.instance.GetViewPortOffset(), new Vector2(800 - 640, 400 - 360)), 0, 10);
+		CameraMovie.quickCenter(Play.Find<TownShop>("sh_market").Visuals);
+		Assert.Equal(new Vector2(400 + 160 - 640, 0 - 360), MainMC.instance.GetViewPortOffset());
+		CameraMovie.quickCenter(new Vector2(9000, 0));
 		Assert.Equal(2400 - 1280, MainMC.instance.GetViewPortOffset().x);
 	}
 

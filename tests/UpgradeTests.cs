@@ -25,7 +25,7 @@ public class UpgradeTests {
 	[Fact]
 	public void CarShortOfGoodsThroughNaBuyAndItsLevelNeeded() {
 		Play.Free();
-		Play.Send("openUp " + CarPark.instance.hotdog.ID);
+		Play.Send("openUp " + CarPark.instance.fruit.ID);
 		Assert.True(GUID.alertMenu.GetMember("isOpen").GetBool());
 		Assert.Equal("Доступно с уровня 3", Play.Text(GUID.alertMenu, "txtText"));
 

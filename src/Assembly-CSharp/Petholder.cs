@@ -154,6 +154,7 @@ public class Petholder : EntityBase
 				if (jsonPet.HasField("time"))
 				{
 					tPet.currentTimer=long.Parse(jsonPet.GetField("time").str);
+					tPet.startTime=tPet.currentTimer-tPet.currentState.time;
 				}
 			}
 		}
@@ -258,7 +259,7 @@ public class Petholder : EntityBase
 	}
 
 	public void goWalk(Entity pet){
-		if (!myIDs.ContainsKey (pet.ID))return;
+		if (!myIDs.ContainsKey (pet.ID) || MovementHandler.movers.Exists(m => m.mover==pet))return;
 		List<int> avPoints=new List<int>();
 		for (int i=0; i<points.Length; i++) {
 			if (!myIDs.ContainsValue(i))avPoints.Add(i);

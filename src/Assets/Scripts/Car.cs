@@ -355,6 +355,7 @@ public class Car : EntityBase
             if (!delivery && asShop != null)
                 asShop.iconID = faceIcon + GUID.carKey;
             if (!delivery) {  
+                PlayerEntities.instance.tradeEntities.Add(asShop);
                 asShop.init(ID, obj.GetField("job", new JSONObject(string.Empty)));
                 if (asShop.nextTime <= 0)
                     asShop.nextTime = 1;

@@ -192,6 +192,10 @@ public class Entity : EntityBase {
 	}
 
 	public void openUp() {
+		if (WhoAmI == EntityTypes.ANIMAL) {
+			OnClick();
+			return;
+		}
 		GUID.toSeedMenu(busyStates(), this);
 		GUID.toTaskMenu(this);
 	}
@@ -339,9 +343,13 @@ public class Entity : EntityBase {
 		Friends.instance.needResave = true;
 	}
 
+	// the running job gets back the time that the worker's bonus cut
 	public void removeWorker() {
-		if (worker != string.Empty && Friends.instance.friends.ContainsKey(worker))
+		if (worker != string.Empty && Friends.instance.friends.ContainsKey(worker)) {
 			Friends.instance.friends[worker].busy = false;
+			if (timerOn)
+				currentTimer = Clocks.time + (long)Math.Round((currentTimer - Clocks.time) / (1f - buffFromLevel(Friends.instance.friends[worker].level)));
+		}
 		worker = string.Empty;
 		needResave = true;
 	}

@@ -79,6 +79,18 @@ public class Landmark : MonoBehaviour {
 		clip.SetMember("y", (int)(slot.y / 2) * 4 * (int)Entities.cSize);
 	}
 
+	// a map point on the owned farm: the cells of farmBlocks 0 to farmOwned, each a square of 10 cells from its root
+	public static bool farmLand(double x, double y) {
+		int cellX = Mathf.FloorToInt((float)(x / Entities.cSize));
+		int cellY = Mathf.FloorToInt((float)(y / Entities.cSize));
+		for (int i = 0; i <= farmOwned && i < instance.farmBlocks.Length; i++) {
+			Vector2 root = instance.farmBlocks[i].root;
+			if (cellX >= root.x && cellX < root.x + 10 && cellY >= root.y && cellY < root.y + 10)
+				return true;
+		}
+		return false;
+	}
+
 	public static int getThashLimit() {
 		return 2 + townOwned;
 	}

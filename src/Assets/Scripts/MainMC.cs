@@ -35,6 +35,7 @@ public class MainMC : Movie {
 		GUID.initPartial(InterfaceMC.theMovie);
 		Game.instance.StartGame();
 		GUID.initFinal();
+		StoryList.redraw();
 		Harbor.init();
 		CarPark.instance.init();
 		CarPark.load(cars);
@@ -74,7 +75,13 @@ public class MainMC : Movie {
 		PlayerEntities.mapRoot.Invoke("stopItemDrag");
 		if (target == null)
 			return;
-		if (activeClass == "storage")
+		if (activeClass == "storage" && target.WhoAmI == EntityTypes.ANIMAL) {
+			// food from the storage feeds a hungry animal of its kind, as the seed menu does
+			foreach (EntityState state in ((Entity)target).states)
+				if (state.type == StateType.BUSY && state.requiredItems.Length > 0 && state.requiredItems[0].typeName == activeItem)
+					((Entity)target).action(state.name);
+		}
+		else if (activeClass == "storage")
 			Mobs.itemDrag(target as SingleMob, activeItem);
 		else if (target is Entity)
 			((Entity)target).action(activeItem);
@@ -115,7 +122,9 @@ public class MainMC : Movie {
 		else if (placing.StartsWith("sh_"))
 			free = freeSlot().x >= 0;
 		else {
-			free = true;
+			// the farm's buildings stand only on its owned land; decor anywhere
+			EntityBase prefab = Entities.GetEntityPrefab(placing);
+			free = prefab == null || prefab.WhoAmI == EntityTypes.DECOR || Landmark.farmLand(x, y);
 			foreach (Entity ent in PlayerEntities.instance.farmEntities)
 				if (ent.WhoAmI != EntityTypes.ANIMAL && Vector2.Distance(ent.pos, new Vector2((float)x, (float)y)) < 2 * Entities.cSize)
 					free = false;

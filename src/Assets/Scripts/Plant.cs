@@ -57,6 +57,7 @@ public class Plant : Entity {
 				PlayerItems.AddItem(drop.itemType, drop.minCount, Visuals, true);
 			PlayerItems.AddItem("exp", cutState.stateDrop.exp, Visuals, true);
 			PlayerEntities.remove(this);
+			GUID.seedMenu.Invoke("close");
 			Traning.call(false, stateName);
 			return true;
 		}

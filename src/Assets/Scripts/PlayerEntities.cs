@@ -103,7 +103,8 @@ public class PlayerEntities {
 		foreach (EntityBase ent in instance.buildings)
 			res.Add(ent is Petholder ? ((Petholder)ent).serialize() : ((Decor)ent).serialize());
 		foreach (TownShop shop in instance.tradeEntities)
-			res.Add(shop.serialize());
+			if (!shop.isCar)
+				res.Add(shop.serialize());
 		foreach (EntityBase ent in instance.wildEntities)
 			if (ent is Plant && ((Plant)ent).terrID != -1)
 				res.Add(((Plant)ent).serialize());
@@ -121,12 +122,13 @@ public class PlayerEntities {
 			yield return ent;
 	}
 
-	// each second the running timers step, and once more the one that ends
+	// each second the running timers step, and once more the one that ends (a shop's ends in its own step);
+	// the animals step always, as they walk from time to time
 	private static void step() {
 		foreach (EntityBase ent in new List<EntityBase>(all())) {
-			if (ent.timerOn || ticking.Contains(ent))
+			if (ent.timerOn || ticking.Contains(ent) || ent.WhoAmI == EntityTypes.ANIMAL)
 				ent.Update();
-			if (ent.timerOn)
+			if (ent.timerOn && !(ent is TownShop))
 				ticking.Add(ent);
 			else
 				ticking.Remove(ent);

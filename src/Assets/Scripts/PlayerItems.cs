@@ -10,6 +10,7 @@ public class PlayerItems {
 	public static Value visuals;
 	public static Value money;
 	public static bool tabsOn = false;
+	private static List<string> wanted;
 	private static int lastFly = 0;
 
 	public static int storageIco {
@@ -126,14 +127,17 @@ public class PlayerItems {
 		money.Invoke("update");
 		if (name == "coin" || name == "ruby" || name == "exp")
 			return;
-		filterStorage(null);
-		visuals.Invoke("update");
+		// an open storage keeps the filter that is on
+		filterStorage(visuals.GetMember("isOpen").GetBool() ? wanted : null);
+		if (tabsOn)
+			visuals.Invoke("update");
 	}
 
 	public static void filterStorage(List<string> filter) {
 		if (visuals == null)
 			return;
 		tabsOn = filter == null;
+		wanted = filter;
 		List<ItemType> shown = new List<ItemType>();
 		foreach (ItemType type in Items.GetAll())
 			if (type.category != ItemCategory.HIDDEN && itemCount(type.name) > 0 && (filter == null || filter.Contains(type.name)))

@@ -29,11 +29,17 @@ public class SingleMob : EntityBase {
 		curPos = new Vector2(0, Random.value > 0.5f ? 3 : 1);
 		List<Vector2> trail = new List<Vector2> { pos, new Vector2(-999, -999), Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob) };
 		Visuals.Invoke("playAnim", "moveLeft", true);
-		MovementHandler.movers.Add(new SingleMover(this, trail, true));
+		// one that a finished decor brings out walks the trail that Mobs.waitTillWave hands it
+		if (!Mobs.decoSpawn)
+			MovementHandler.movers.Add(new SingleMover(this, trail, true));
 	}
 
 	// on to a neighbouring crossroad of its block; once fed, back into the hotel
 	public void backOnTrail() {
+		if (nested) {
+			leaveShop(0);
+			return;
+		}
 		List<Vector2> trail = new List<Vector2>();
 		if (asked && goodNeeded == string.Empty) {
 			goodNeeded = "death";
@@ -70,33 +76,43 @@ public class SingleMob : EntityBase {
 			return;
 		}
 		if (nested) {
-			// out of the shop after its time there
-			SingleMover leave = new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
-				Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob) });
-			leave.mounted = true;
-			leave.pause(Mobs.instance.shopTime, true);
-			MovementHandler.movers.Add(leave);
+			// in the shop it may ask for one of its goods, else it goes out after its time there
+			if (!ask((TownShop)PlayerEntities.GetByID(myShop, EntityTypes.SHOP)))
+				leaveShop(Mobs.instance.shopTime);
 			return;
 		}
 		TownShop shop = PlayerEntities.getByActualSlot(curPos);
-		if (shop != null && shop.canEnter(name)) {
+		if (shop != null && !asked && shop.canEnter(name)) {
 			myShop = shop.ID;
 			Visuals.Invoke("playAnim", "moveLeft", true);
 			MovementHandler.movers.Add(new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
 				shop.tables[Random.Range(0, shop.tables.Count)] * Entities.cSize }));
 			return;
 		}
-		if (!asked && Mobs.askers.Count < 3 && Random.value < 0.5f && !Traning.isActive) {
-			asked = true;
-			goodNeeded = Mobs.getRandomGood(null);
-			tradeReady = true;
-			dropTime = Clocks.time + Mobs.instance.askTime;
-			animTick = 0;
-			Visuals.Invoke("bubble", Items.GetItemType(goodNeeded).iconID, 1);
-			Visuals.Invoke("playAnim", "hungry", false);
-			Mobs.askers.Add(this);
-			return;
-		}
-		backOnTrail();
+		if (!ask(null))
+			backOnTrail();
+	}
+
+	private void leaveShop(float wait) {
+		SingleMover leave = new SingleMover(this, new List<Vector2> { pos, new Vector2(-999, -999),
+			Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob) });
+		leave.mounted = true;
+		leave.pause(wait, true);
+		MovementHandler.movers.Add(leave);
+	}
+
+	// a good of the shop it is in, or of the road's
+	private bool ask(TownShop shop) {
+		if (asked || Mobs.askers.Count >= 3 || Random.value >= 0.5f || Traning.isActive)
+			return false;
+		asked = true;
+		goodNeeded = Mobs.getRandomGood(shop);
+		tradeReady = true;
+		dropTime = Clocks.time + Mobs.instance.askTime;
+		animTick = 0;
+		Visuals.Invoke("bubble", Items.GetItemType(goodNeeded).iconID, 1);
+		Visuals.Invoke("playAnim", "hungry", false);
+		Mobs.askers.Add(this);
+		return true;
 	}
 }

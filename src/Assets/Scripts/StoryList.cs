@@ -79,7 +79,7 @@ public class StoryList {
 		redraw();
 	}
 
-	private static void redraw() {
+	public static void redraw() {
 		if (Visuals == null)
 			return;
 		Visuals.SetArraySize((uint)quests.Count);

@@ -88,6 +88,9 @@ public class InterfaceMC : Movie
     public void openOffer(bool inc)
     {
         Debug.Log("Booom!");
+        // the game's offer: its type and its bank packs, from offer.txt
+        string[] offer = Tables.GetTable("offer").rows[0];
+        GUID.toOffer(new Offer { type = (offerType)Enum.Parse(typeof(offerType), offer[0]), packNames = offer[1].Split(',') });
     }
 
     public void goTrade(int ID)
@@ -266,6 +269,7 @@ public class InterfaceMC : Movie
                 tCar.asShop.iconID = tCar.faceIcon + GUID.carKey;
                 if (tCar.level == 1)
                 {
+                    PlayerEntities.instance.tradeEntities.Add(tCar.asShop);
                     tCar.asShop.storeRecount();
                     tCar.asShop.nextTime = 1;
                 }
