@@ -185,9 +185,10 @@ namespace Scaleform {
 			}
 			if (name == "CreateEntity" || name == "CreateContainer") {
 				answer.label = string.Join("#", Array.ConvertAll(args, a => Convert.ToString(a, CultureInfo.InvariantCulture)));
-				if (args[0] is string && Movie.places.ContainsKey((string)args[0])) {
-					answer.SetMember("x", Movie.places[(string)args[0]].x);
-					answer.SetMember("y", Movie.places[(string)args[0]].y);
+				Vector2 at;
+				if (args[0] is string && Movie.places.TryGetValue((string)args[0], out at)) {
+					answer.SetMember("x", at.x);
+					answer.SetMember("y", at.y);
 				}
 			}
 			// the map's placing: a clip moves, joins a container, and a map point is answered as it stands

@@ -122,13 +122,13 @@ public class PlayerEntities {
 			yield return ent;
 	}
 
-	// each second the running timers step, and once more the one that ends (a shop's ends in its own step);
+	// each second the running timers step, and once more the one that ends;
 	// the animals step always, as they walk from time to time
 	private static void step() {
 		foreach (EntityBase ent in new List<EntityBase>(all())) {
 			if (ent.timerOn || ticking.Contains(ent) || ent.WhoAmI == EntityTypes.ANIMAL)
 				ent.Update();
-			if (ent.timerOn && !(ent is TownShop))
+			if (ent.timerOn)
 				ticking.Add(ent);
 			else
 				ticking.Remove(ent);

@@ -54,7 +54,7 @@ public class TownShop : EntityBase
 
 	public override void Update()
 	{
-		if (nextTime <= Clocks.time)
+		if (nextTime > 0L && nextTime <= Clocks.time)
 		{
 			nextTime = -1L;
 			bubble = 2;
