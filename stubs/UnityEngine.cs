@@ -283,12 +283,15 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine {
-	public class AudioClip : Object {
-		public AudioClip(string name) { this.name = name; }
+	public class AudioClip : Object { }
+
+	// The game's sounds are missing art: a load answers a blank asset of that name.
+	public static class Resources {
+		public static T Load<T>(string path) where T : Object, new() { return new T { name = path }; }
 	}
 
-	// The phone's speaker: what is played is printed.
-	public class AudioSource : Behaviour {
+	// The phone's speaker, a component of a game object: what is played is printed.
+	public class AudioSource : MonoBehaviour {
 		public void PlayOneShot(AudioClip clip) { Console.WriteLine("sound: " + clip.name); }
 	}
 }

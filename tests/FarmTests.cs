@@ -164,6 +164,11 @@ public class FarmTests {
 	[Fact]
 	public void TreeCutTakesItsTool() {
 		Play.Free();
+		Plant young = PlayerEntities.instance.farmEntities.Find(e => e is Plant && ((Plant)e).maxDrops == 3) as Plant;
+		Play.Send("DragItem tr_ pick");
+		Play.Send("ItemDrop " + young.ID);
+		Play.Send("openUp " + young.ID);
+		Assert.True(GUID.timerMenu.GetMember("isOpen").GetBool());
 		Plant old = PlayerEntities.instance.farmEntities.Find(e => e is Plant && ((Plant)e).maxDrops == 0) as Plant;
 		Play.Send("openUp " + old.ID);
 		Assert.Equal("cut_axe", GUID.seedMenu.GetMember("dataProvider").GetElement(0).GetMember("stateName").GetString());

@@ -54,6 +54,14 @@ public class ShopTests {
 		Assert.True(names.IndexOf("tr_apple") < names.IndexOf("sh_market"));
 		Assert.Equal("Нужен уровень 2", list.GetElement((uint)names.IndexOf("tr_apple")).GetMember("txtText").GetString());
 
+		// at level 2 without a feed mill: the mill is on sale again; the nest and the hen, locked, follow all that is on sale
+		Player.instance.level = 2;
+		Shop.resetShop(ShopTable.getTypes(new Dictionary<string, int> { { "fc_bakery", 1 } }));
+		names.Clear();
+		for (uint i = 0; i < list.GetArraySize(); i++)
+			names.Add(list.GetElement(i).GetMember("entityName").GetString());
+		Assert.Equal(new List<string> { "dec_bench", "fc_feedmill", "gb_bed", "dec_fountain", "tr_apple", "nest_chicken", "an_chicken", "sh_market" }, names);
+
 		Traning.currentState = TranStates.HELLO_2;
 		Play.Send("ShopDrag gb_bed");
 		Assert.Null(Shop.goodGrab);

@@ -37,6 +37,13 @@ public class TradeTests {
 			UnityEngine.Engine.Frame(Program.frame);
 		Assert.False(car.onTheRun);
 		Assert.Equal(car.parkPos, car.pos);
+
+		// sent to a free slot, where no shop takes the goods, it comes back
+		car.goThere(MainMC.freeSlot(), lot);
+		for (int i = 0; i < 6000 && car.onTheRun; i++)
+			UnityEngine.Engine.Frame(Program.frame);
+		Assert.Empty(UnityEngine.Engine.errors);
+		Assert.Equal(car.parkPos, car.pos);
 	}
 
 	[Fact]

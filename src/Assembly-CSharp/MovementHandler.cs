@@ -19,7 +19,7 @@ public class MovementHandler
 		List<int> nestIDs=new List<int>();
 		for (int i=0; i<movers.Count; i++)
 		{
-			if (movers[i].mover.WhoAmI==EntityTypes.ANIMAL && !nestIDs.Contains (((Entity)movers[i].mover).nestID))
+			if (movers[i].mover.WhoAmI==EntityTypes.ANIMAL && !nestIDs.Contains (((Entity)movers[i].mover).nestID) && !movers[i].checkPause)
 				nestIDs.Add (((Entity)movers[i].mover).nestID);
 			else
 			{

@@ -233,7 +233,7 @@ public class Petholder : EntityBase
 			int tNest=-1;
 			long tTime=long.MaxValue;
 			for (int i=0; i<petsInside.Count; i++) {
-				if (petsInside[i].currentState.type==StateType.BUSY
+				if (petsInside[i].currentState!=null && petsInside[i].currentState.type==StateType.BUSY
 					&& tTime>petsInside[i].currentTimer && petsInside[i].currentTimer>Clocks.time && !petsInside[i].onHarvest)
 				{
 					tNest=i;

@@ -287,7 +287,7 @@ public class Car : EntityBase
         if (delivery)
         {
             TownShop query = PlayerEntities.getByActualSlot( lastPoint );
-            if (lastTrade == null || lastTrade.requiredItems.Count == 0)
+            if (query == null || lastTrade == null || lastTrade.requiredItems.Count == 0)
                 MovementHandler.movers.Add(m);
             else
             {

@@ -68,7 +68,7 @@ public class PushNotifications : MonoBehaviour {
             scheduleLocalNotification( Language.GetValue( "not_last_day" ), (7 * i + daysLeft) * 24 * 60 * 60 );
         }
         if ( daysLeft != 0 ) {
-            scheduleLocalNotification( Language.GetValue( "not_last_day" ), 7 * 24 * 60 * 60 );
+            scheduleLocalNotification( Language.GetValue( "not_last_day" ), daysLeft * 24 * 60 * 60 );
         }
     }
 

@@ -4,10 +4,12 @@ using UnityEngine;
 public class SoundControl {
 	public static bool soundOn = true;
 	public static bool musicOn = true;
-	private static AudioSource speaker = new AudioSource();
+	private static AudioSource speaker;
 
 	public static void PlaySound(string soundName, bool isSound = true) {
+		if (speaker == null)
+			speaker = new GameObject("Sound").AddComponent<AudioSource>();
 		if (isSound ? soundOn : musicOn)
-			speaker.PlayOneShot(new AudioClip(soundName));
+			speaker.PlayOneShot(Resources.Load<AudioClip>(soundName));
 	}
 }

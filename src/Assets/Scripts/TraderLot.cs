@@ -14,7 +14,7 @@ public class TraderLot {
 		this.goods = goods;
 	}
 
-	public TraderLot(JSONObject data) {
+	public TraderLot(JSONObject data, List<string> goods) : this(goods) {
 		foreach (string pair in data.GetField("items").str.Split(',')) {
 			string[] parts = pair.Split(':');
 			if (parts.Length == 2)

@@ -321,7 +321,8 @@ public class InterfaceMC : Movie
     public void Boost(int objectID)
     {
         EntityBase target = PlayerEntities.GetByID(objectID);
-        target.boost();
+        if (target != null)
+            target.boost();
     }
 
     public void ShowHint(string stateName)

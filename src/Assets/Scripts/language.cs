@@ -54,7 +54,7 @@ public class Language : MonoBehaviour
 			else
 			{
 				if (nodes.Length > fieldNum && (nodes[0] != string.Empty))
-					values.Add(nodes[0].ToLower(), nodes[fieldNum].Replace(@"\r", "\r\n"));
+					values[nodes[0].ToLower()] = nodes[fieldNum].Replace(@"\r", "\r\n");
 			}
 		}
 	}

@@ -272,7 +272,7 @@ public class TownShop : EntityBase
 		{
 			foreach (JSONObject item in lastSave.GetField("jobs").list)
 			{
-				currentJobs.Add(new TraderLot(item));
+				currentJobs.Add(new TraderLot(item, myGoods));
 			}
 		}
 		else if (currentJobs != null && currentJobs.Count > 0)
@@ -341,7 +341,7 @@ public class TownShop : EntityBase
 		{
 			return 100f;
 		}
-		return 100f * (1f - num / 1500f);
+		return 100f * (1f - num / 300f);
 	}
 
 	public override void boost()

@@ -152,6 +152,6 @@ public class Clocks : MonoBehaviour
             return t.Minutes.ToString() + ":" + string.Format("{0:D2}", t.Seconds);
         }
 
-        return t.Hours.ToString() + ":" + string.Format("{0:D2}", t.Minutes) + ":" + string.Format("{0:D2}", t.Seconds);
+        return ((int)t.TotalHours).ToString() + ":" + string.Format("{0:D2}", t.Minutes) + ":" + string.Format("{0:D2}", t.Seconds);
     }
 }

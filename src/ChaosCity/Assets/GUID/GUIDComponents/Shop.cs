@@ -43,6 +43,7 @@ public class ShopItem
 
         isOn = type.disabled == disableType.ENABLED;
         visuals.SetMember("lock", !isOn);
+        display = true;
 
         if (isOn)
         {
@@ -188,9 +189,9 @@ public class Shop
 
     public static int compByLvl(ShopItem x, ShopItem y)
     {
-        if (x.needLevel > y.needLevel || (x.needLevel == y.needLevel && x.itemName.StartsWith("an_") || (!x.isOn && y.isOn)))
+        if ((!x.isOn && y.isOn) || (x.isOn == y.isOn && (x.needLevel > y.needLevel || (x.needLevel == y.needLevel && x.itemName.StartsWith("an_") && !y.itemName.StartsWith("an_")))))
             return 1;
-        if (x.needLevel < y.needLevel || (x.needLevel == y.needLevel && y.itemName.StartsWith("an_") || (x.isOn && !y.isOn)))
+        if ((x.isOn && !y.isOn) || (x.isOn == y.isOn && (x.needLevel < y.needLevel || (x.needLevel == y.needLevel && y.itemName.StartsWith("an_") && !x.itemName.StartsWith("an_")))))
             return -1;
         return String.Compare(x.itemName, y.itemName); 
     }

@@ -25,7 +25,7 @@ public class Game : MonoBehaviour
         
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            this.name = Game.IOS_RESORT_NAME;
+            Game.gameName = Game.IOS_RESORT_NAME;
         }
         else 
         {

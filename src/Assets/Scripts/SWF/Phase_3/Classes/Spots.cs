@@ -62,6 +62,7 @@ public class Hotel : MonoBehaviour {
 
 			bool isFirst = (instance.hotelLevel == 0);
 			bool growBushes = (instance.hotelLevel <= 1) && (value >= 2);
+			int lastProfit = instance.levelStats[instance.hotelLevel].profit;
 
 			instance.hotelLevel = value;
 			PlayerEntities.premade[2].Invoke("playAnim", "stage" + instance.hotelLevel);
@@ -73,7 +74,7 @@ public class Hotel : MonoBehaviour {
 				Harbor.rewardCoin.count = profit(-1);
 
 			if (Harbor.phase == 5) {
-				PlayerItems.AddItem("coin", (profit(-1) - instance.levelStats[instance.hotelLevel - 1].profit) * Harbor.tourMove, PlayerEntities.premade[2], false);
+				PlayerItems.AddItem("coin", (profit(-1) - lastProfit) * Harbor.tourMove, PlayerEntities.premade[2], false);
 				PlayerItems.AddItem("exp", Harbor.tourMove, PlayerEntities.premade[2], false);
 			}
 

@@ -254,7 +254,11 @@ public class GUID {
 		timerMenu.SetMember("fltTimer", (double)ent.percent);
 		timerMenu.SetMember("objectID", ent.ID);
 		timerMenuOn = true;
-		timerMenu.Invoke("update");
+		if(timerMenu.GetMember("isOpen").GetBool()){
+			timerMenu.Invoke("update");
+		}else{
+			timerMenu.Invoke("open");
+		}
 	}
 
 	public static void toTimerMenu(TownShop ent){
@@ -795,6 +799,7 @@ public class GUID {
 					}
 				}
 			}
+			drop.SetArraySize(i);
 		}else{
 			levelUp.GetMember("txtCraft").SetMember("text", string.Empty);
 		}
