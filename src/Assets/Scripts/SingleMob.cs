@@ -53,10 +53,10 @@ public class SingleMob : EntityBase {
 			Vector2 here = Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob);
 			List<Vector2> next = new List<Vector2>();
 			for (int block = 0; block < Landmark.instance.blockRoots.Length - 1; block++)
-				for (int num = 0; num < 4; num++)
-					if (Landmark.townBlockOwned(block) && (block != (int)curPos.x || num != (int)curPos.y)
-						&& Vector2.Distance(here, Trailer.getCrossroad(block, num, moverType.mob)) <= 8 * Entities.cSize)
-						next.Add(new Vector2(block, num));
+				for (int corner = 0; corner < 4; corner++)
+					if (Landmark.townBlockOwned(block) && (block != (int)curPos.x || corner != (int)curPos.y)
+						&& Vector2.Distance(here, Trailer.getCrossroad(block, corner, moverType.mob)) <= 8 * Entities.cSize)
+						next.Add(new Vector2(block, corner));
 			curPos = next[Random.Range(0, next.Count)];
 			Vector2 there = Trailer.getCrossroad((int)curPos.x, (int)curPos.y, moverType.mob);
 			lastShift = Mathf.Abs(there.x - here.x) > Mathf.Abs(there.y - here.y) ? (there.x > here.x ? OrArrow.right : OrArrow.left)

@@ -99,7 +99,6 @@ public class TownShop : EntityBase
 		}
 		currentJobs.Add(new TraderLot(myGoods));
 		currentJobs.Add(new TraderLot(myGoods));
-		Car myCar = this.myCar;
 		currentJobs[0].genLot(myCar.level, false);
 		if (myCar.level >= carLevel)
 		{
@@ -174,14 +173,14 @@ public class TownShop : EntityBase
 		}
 		foreach (KeyValuePair<string, int> requiredItem in currentJob.requiredItems)
 		{
-			PlayerItems.RemoveItem(requiredItem.Key, requiredItem.Value, (Scaleform.Value)null, string.Empty);
+			PlayerItems.RemoveItem(requiredItem.Key, requiredItem.Value, null, string.Empty);
 		}
 		StoryList.onTownState(name);
 		NerdFlurry.log("Start trade", NerdFlurry.str("Entity", name), false);
 		bubble = -1;
 		needResave = true;
-		GUID.newShopTop.Invoke("close", new object[0]);
-		GUID.newShopBot.Invoke("close", new object[0]);
+		GUID.newShopTop.Invoke("close");
+		GUID.newShopBot.Invoke("close");
 		Traning.call(false, string.Empty);
 	}
 
@@ -202,11 +201,7 @@ public class TownShop : EntityBase
 		}
 		else
 		{
-			Visuals = PlayerEntities.mapRoot.Invoke("CreateEntity", new object[2]
-			{
-				name,
-				ID
-			});
+			Visuals = PlayerEntities.mapRoot.Invoke("CreateEntity", name, ID);
 		}
 		Landmark.slotBind(Visuals, mySlot);
 		bubbleCalibrate();
@@ -214,10 +209,7 @@ public class TownShop : EntityBase
 		{
 			if (name == "sh_playground")
 			{
-				PlayerEntities.mapRoot.Invoke("DestroyEntity", new object[1]
-				{
-					Landmark.allBricks[mySlot]
-				});
+				PlayerEntities.mapRoot.Invoke("DestroyEntity", Landmark.allBricks[mySlot]);
 				Landmark.allBricks.Remove(mySlot);
 			}
 			else
@@ -265,8 +257,8 @@ public class TownShop : EntityBase
 		lastSave = data;
 		if (!isCar && lastSave.HasField("slot"))
 		{
-			string[] array = lastSave.GetField("slot").str.Split('_');
-			mySlot = new Vector2((float)int.Parse(array[0]), (float)int.Parse(array[1]));
+			string[] slot = lastSave.GetField("slot").str.Split('_');
+			mySlot = new Vector2(int.Parse(slot[0]), int.Parse(slot[1]));
 		}
 		if (lastSave.HasField("jobs"))
 		{
@@ -305,12 +297,12 @@ public class TownShop : EntityBase
 			}
 			if (currentJobs.Count > 0 && nextTime < 0)
 			{
-				JSONObject jSONObject = new JSONObject(JSONObject.Type.ARRAY);
+				JSONObject jobs = new JSONObject(JSONObject.Type.ARRAY);
 				for (int i = 0; i < currentJobs.Count; i++)
 				{
-					jSONObject.Add(currentJobs[i].serialize());
+					jobs.Add(currentJobs[i].serialize());
 				}
-				lastSave.AddField("jobs", jSONObject);
+				lastSave.AddField("jobs", jobs);
 			}
 			if (nextTime > Clocks.time)
 			{
@@ -329,29 +321,29 @@ public class TownShop : EntityBase
 			GUID.toShopMenu(this);
 			return;
 		}
-		GUID.newShopTop.Invoke("close", new object[0]);
-		GUID.newShopBot.Invoke("close", new object[0]);
+		GUID.newShopTop.Invoke("close");
+		GUID.newShopBot.Invoke("close");
 		Mobs.openWithFilter();
 	}
 
 	public float percent()
 	{
-		float num = nextTime - Clocks.time;
-		if (num < 0f)
+		float left = nextTime - Clocks.time;
+		if (left < 0f)
 		{
 			return 100f;
 		}
-		return 100f * (1f - num / 300f);
+		return 100f * (1f - left / 300f);
 	}
 
 	public override void boost()
 	{
 		if (nextTime >= Clocks.time)
 		{
-			int num = 2;
-			if (PlayerItems.RemoveItem("ruby", num, Visuals, "Time boost"))
+			int price = 2;
+			if (PlayerItems.RemoveItem("ruby", price, Visuals, "Time boost"))
 			{
-				NerdFlurry.log("Speed-up", NerdFlurry.str("Entity", name) + NerdFlurry.str("Task", "trade") + NerdFlurry.num("Cost", num) + NerdFlurry.gTime("Timeskip", nextTime - Clocks.time), false);
+				NerdFlurry.log("Speed-up", NerdFlurry.str("Entity", name) + NerdFlurry.str("Task", "trade") + NerdFlurry.num("Cost", price) + NerdFlurry.gTime("Timeskip", nextTime - Clocks.time), false);
 				nextTime = 1L;
 				needResave = true;
 				Update();
@@ -361,7 +353,7 @@ public class TownShop : EntityBase
 
 	public void bubbleCalibrate()
 	{
-		if (!(Visuals == null) && !Visuals.IsNull() && !bubbleInit)
+		if (Visuals != null && !Visuals.IsNull() && !bubbleInit)
 		{
 			bubbleInit = true;
 			if (revert)
@@ -372,18 +364,17 @@ public class TownShop : EntityBase
 			{
 				Visuals.GetMember("displaySprite").GetMember("contactPoint").SetMember("x", (int)moveBubble.x);
 			}
-			float number = (float)Visuals.GetMember("displaySprite").GetMember("contactPoint").GetMember("y")
-				.GetNumber();
-			Visuals.GetMember("displaySprite").GetMember("contactPoint").SetMember("y", (int)(number + moveBubble.y));
+			float y = (float)Visuals.GetMember("displaySprite").GetMember("contactPoint").GetMember("y").GetNumber();
+			Visuals.GetMember("displaySprite").GetMember("contactPoint").SetMember("y", (int)(y + moveBubble.y));
 		}
 	}
 
 	public void collect(TraderLot currentJob)
 	{
-		List<ItemStack> list = new List<ItemStack>();
-		list.Add(new ItemStack("coin", currentJob.rewardCoin));
-		list.Add(new ItemStack("exp", currentJob.rewardExp));
-		PlayerItems.instance.AddSmoothStack(list, Visuals);
+		List<ItemStack> reward = new List<ItemStack>();
+		reward.Add(new ItemStack("coin", currentJob.rewardCoin));
+		reward.Add(new ItemStack("exp", currentJob.rewardExp));
+		PlayerItems.instance.AddSmoothStack(reward, Visuals);
 		if (UnityEngine.Random.value <= currentJob.iDrop)
 		{
 			PlayerItems.AddItem(PlayerItems.getToolDrop(), 1, Visuals, true);

@@ -14,129 +14,120 @@ public class Trailer
 		thread = (int)Entities.cSize / 4;
 	}
 
-	public static Vector2 getCrossroad(int block, int num, moverType mode = moverType.mob)
+	public static Vector2 getCrossroad(int block, int corner, moverType mode = moverType.mob)
 	{
-		float num2 = blockSize - 1;
-		Vector2 vector;
+		float span = blockSize - 1;
+		Vector2 crossroad;
 		if (mode == moverType.mob)
 		{
-			vector = new Vector2(Landmark.instance.blockRoots[block].x - thread, Landmark.instance.blockRoots[block].y - thread);
-			num2 += 0.5f;
+			crossroad = new Vector2(Landmark.instance.blockRoots[block].x - thread, Landmark.instance.blockRoots[block].y - thread);
+			span += 0.5f;
 		}
 		else if (mode == moverType.delivery)
 		{
-			vector = new Vector2(Landmark.instance.blockRoots[block].x + cart, Landmark.instance.blockRoots[block].y + cart);
+			crossroad = new Vector2(Landmark.instance.blockRoots[block].x + cart, Landmark.instance.blockRoots[block].y + cart);
 		}
 		else
 		{
-			vector = new Vector2(Landmark.instance.blockRoots[block].x - cart, Landmark.instance.blockRoots[block].y - cart);
-			num2 += 2.5f;
+			crossroad = new Vector2(Landmark.instance.blockRoots[block].x - cart, Landmark.instance.blockRoots[block].y - cart);
+			span += 2.5f;
 		}
-		if (num % 2 == 1)
+		if (corner % 2 == 1)
 		{
-			vector.x += num2 * Entities.cSize;
+			crossroad.x += span * Entities.cSize;
 		}
-		if (num > 1)
+		if (corner > 1)
 		{
-			vector.y += num2 * Entities.cSize;
+			crossroad.y += span * Entities.cSize;
 		}
-		if (block == 0 && num % 2 == 1)
+		if (block == 0 && corner % 2 == 1)
 		{
 			if (mode == moverType.mob)
 			{
-				vector.x -= 1.75f * Entities.cSize;
+				crossroad.x -= 1.75f * Entities.cSize;
 			}
 			else
 			{
-				vector.x += 7.125f * Entities.cSize;
+				crossroad.x += 7.125f * Entities.cSize;
 			}
 		}
-		if (mode != moverType.mob && block == Landmark.instance.beachRoot && num == 1)
+		if (mode != moverType.mob && block == Landmark.instance.beachRoot && corner == 1)
 		{
-			vector.x += 7.125f * Entities.cSize;
+			crossroad.x += 7.125f * Entities.cSize;
 		}
-		return vector;
+		return crossroad;
 	}
 
 	public static List<Vector2> carTrail(Vector2 slot, bool delivery, bool revert = false)
 	{
-		int num = (int)slot.x;
-		int num2 = (int)slot.y;
-		moverType moverType;
+		int block = (int)slot.x;
+		int corner = (int)slot.y;
+		moverType mode;
 		if (delivery)
 		{
-			moverType = moverType.delivery;
-			if (num == 0)
+			mode = moverType.delivery;
+			if (block == 0)
 			{
-				num2 = 2;
+				corner = 2;
 			}
-			else if (num == Landmark.instance.beachRoot)
+			else if (block == Landmark.instance.beachRoot)
 			{
-				num = 0;
-				num2 = 2;
+				block = 0;
+				corner = 2;
 			}
 			else
 			{
-				num2 = (int)slot.y + 1;
+				corner = (int)slot.y + 1;
 			}
 		}
 		else
 		{
-			moverType = moverType.wagon;
+			mode = moverType.wagon;
 		}
-		List<Vector2> list = new List<Vector2>();
-		bool flag;
-		if (moverType == moverType.wagon)
+		List<Vector2> trail = new List<Vector2>();
+		if (mode == moverType.wagon && (block == 0 || (block == Landmark.instance.beachRoot && corner % 2 == 1)))
 		{
-			flag = (num == 0 || (num == Landmark.instance.beachRoot && num2 % 2 == 1));
-		}
-		else
-		{
-			flag = false;
-		}
-		if (flag)
-		{
-			if (num2 % 2 == 0)
+			if (corner % 2 == 0)
 			{
-				list.Add(getCrossroad(0, 0, moverType));
+				trail.Add(getCrossroad(0, 0, mode));
 			}
 			else
 			{
-				list.Add(getCrossroad(0, 1, moverType));
+				trail.Add(getCrossroad(0, 1, mode));
 			}
-			if (num != 0 || num2 > 1)
+			if (block != 0 || corner > 1)
 			{
-				list.Add(getCrossroad(num, num2, moverType));
+				trail.Add(getCrossroad(block, corner, mode));
 			}
 		}
 		else
 		{
-			if (moverType == moverType.wagon)
+			if (mode == moverType.wagon)
 			{
-				list.Add(getCrossroad(1, 1, moverType));
+				trail.Add(getCrossroad(1, 1, mode));
 			}
-			int num3 = 1;
-			while ((num3 != num && Landmark.instance.blockRoots[num3].y != Landmark.instance.blockRoots[num].y) || Landmark.instance.blockRoots[num3].x > Landmark.instance.blockRoots[1].x)
+			int rowStart = 1;
+			while ((rowStart != block && Landmark.instance.blockRoots[rowStart].y != Landmark.instance.blockRoots[block].y) || Landmark.instance.blockRoots[rowStart].x > Landmark.instance.blockRoots[1].x)
 			{
-				num3++;
+				rowStart++;
 			}
-			if (num2 <= 1)
+			if (corner <= 1)
 			{
-				list.Add(getCrossroad(num3, 1, moverType));
+				trail.Add(getCrossroad(rowStart, 1, mode));
 			}
 			else
 			{
-				list.Add(getCrossroad(num3, 3, moverType));
+				trail.Add(getCrossroad(rowStart, 3, mode));
 			}
-			if (num2 % 2 == 0 || num3 != num)
+			if (corner % 2 == 0 || rowStart != block)
 			{
-				list.Add(getCrossroad(num, num2, moverType));
+				trail.Add(getCrossroad(block, corner, mode));
 			}
 		}
 		if (revert)
 		{
-			list.Reverse();
+			trail.Reverse();
 		}
-		return list;
+		return trail;
 	}
 }
