@@ -76,12 +76,10 @@ public class CameraMovie : SFCamera
             return;
         }
 
-        float prevTouchDeltaMag = (touchOne.position - touchZero.position).magnitude;
-        float touchDeltaMag = (touchOne.position - touchOne.deltaPosition - (touchZero.position - touchZero.deltaPosition)).magnitude;
+        float touchDeltaMag = (touchOne.position - touchZero.position).magnitude;
+        float prevTouchDeltaMag = (touchOne.position - touchOne.deltaPosition - (touchZero.position - touchZero.deltaPosition)).magnitude;
 
-        float deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
-
-        Vector2 deltaPos = (touchZero.position + touchOne.position) / 2;
+        float deltaMagnitudeDiff = touchDeltaMag - prevTouchDeltaMag;
 
         zoomBy(deltaMagnitudeDiff * Time.deltaTime * stepPerSecond);
 

@@ -43,7 +43,7 @@ public class Clocks : MonoBehaviour
 
     void Awake()
     {
-        time = DateTime.Now.Ticks / 10000000;
+        time = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
     }
 
     private void FixedUpdate()
@@ -79,7 +79,7 @@ public class Clocks : MonoBehaviour
             GUID.toFriendMenu(false);
         }
 
-        newTime = DateTime.Now.Ticks / 10000000;
+        newTime = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
         if (newTime != time)
         {
             GUID.checkWindows();

@@ -1435,34 +1435,34 @@ public class GUID {
 			return;
 		}
 		Value drop = friendMenu.GetMember("dataProvider");
-		List<Friend> bilka = Friends.instance.realFriends();
-		drop.SetArraySize((uint)(bilka.Count+1));
+		List<Friend> friends = Friends.instance.realFriends();
+		drop.SetArraySize((uint)(friends.Count+1));
 		string busy = string.Empty;
 		if(mode){
-			bilka.Sort(Friends.compByWorks);
+			friends.Sort(Friends.compByWorks);
 			Value taskCurr = taskMenu.GetMember("objectID");
 			EntityBase currEnt = PlayerEntities.GetByID(taskCurr.GetInt(), EntityTypes.NONE);
 			if(currEnt != null && currEnt.WhoAmI == EntityTypes.FACTORY)
 				busy = ((Entity)currEnt).worker;
 		}else{
-			bilka.Sort(Friends.compByLvl);
+			friends.Sort(Friends.compByLvl);
 		}
 		Value elem;
-		for(int i = 0;i < bilka.Count;i++){
+		for(int i = 0;i < friends.Count;i++){
 			if(drop.GetElement((uint)i).IsUndefined()){
 				drop.SetElement((uint)i, InterfaceMC.instance.CreateObject("Object"));
 			}
 			elem = drop.GetElement((uint)i);
-			elem.SetMember("txtName", bilka[i].Name);
+			elem.SetMember("txtName", friends[i].Name);
 			elem.SetMember("blMode", true);
-			elem.SetMember("txtID", bilka[i].FBid);
+			elem.SetMember("txtID", friends[i].FBid);
 			if(mode){
-				if(bilka[i].busy && bilka[i].FBid != busy){
+				if(friends[i].busy && friends[i].FBid != busy){
 					elem.SetMember("imgIcon", 1);
-					elem.SetMember("txtLevel", ((int)(Entity.buffFromLevel(bilka[i].level) * 50)).ToString());
+					elem.SetMember("txtLevel", ((int)(Entity.buffFromLevel(friends[i].level) * 50)).ToString());
 				}else{
 					elem.SetMember("imgIcon", 0);
-					if(bilka[i].FBid == busy){
+					if(friends[i].FBid == busy){
 						elem.SetMember("txtLevel", Language.GetValue("fc_firehim"));
 					}else{
 						elem.SetMember("txtLevel", "Free!");
@@ -1470,14 +1470,14 @@ public class GUID {
 				}
 			}else{
 				elem.SetMember("imgIcon", 3);
-				elem.SetMember("txtLevel", bilka[i].level.ToString());
+				elem.SetMember("txtLevel", friends[i].level.ToString());
 			}
-			if(bilka[i].face != string.Empty){
-				elem.SetMember("txtFace", bilka[i].face);
+			if(friends[i].face != string.Empty){
+				elem.SetMember("txtFace", friends[i].face);
 			}
 		}
-		drop.SetElement((uint)bilka.Count, InterfaceMC.instance.CreateObject("Object"));
-		elem = drop.GetElement((uint)bilka.Count);
+		drop.SetElement((uint)friends.Count, InterfaceMC.instance.CreateObject("Object"));
+		elem = drop.GetElement((uint)friends.Count);
 		if(FBProc.instance.myAcc == null){
 			elem.SetMember("txtName", Language.GetValue("fc_fbcon"));
 		}else if(Onliner.isOnline){
