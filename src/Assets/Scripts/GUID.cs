@@ -609,7 +609,7 @@ public class GUID {
 		repairMenu.GetMember("txtComment").SetMember("text", Language.GetValue("fc_uptools"));
 
 		Value drop = repairMenu.GetMember("dataProvider");
-		drop.SetArraySize((uint)car.levels[(int)car.level].priceToNext.Length);
+		drop.SetArraySize((uint)car.levels[car.level].priceToNext.Length);
 		int i = 0;
 		for(i = 0;i < car.levels[car.level].priceToNext.Length;i++){
 			if(drop.GetElement((uint)i).IsUndefined()){
